@@ -10,7 +10,7 @@ using SBO.UI.Events;
 using SBO.UI.FormItems;
 using Control = System.Windows.Forms.Control;
 using BoFormMode = SAPbouiCOM.BoFormMode;
-using FormCreationParams = SBO.UI.FormCreationParams;
+using Status = SBOLicense.SboLicenseStatus;
 
 namespace SBO.AddonLogic
 {

@@ -14,10 +14,9 @@ using SBO.UI.HostedForm.Control;
 using SBO.UI.Utilities;
 using Control = System.Windows.Forms.Control;
 using BoFormMode = SAPbouiCOM.BoFormMode;
-using Button = SBO.UI.FormItems.B1Specific.Button;
 using Component = System.ComponentModel.Component;
-using FormCreationParams = SBO.UI.FormCreationParams;
 using Notification = SBO.UI.Notification;
+using HelpEventArgs = SBO.AddonLogic.Model.HelpEventArgs;
 using SBO.AddonLogic.Control;
 using SBO.UI;
 

@@ -14,6 +14,8 @@ namespace SBO.AddonLogic.Model
         internal const string ExceptionMessageKeyword = "#EXCEPTION_MESSAGE#";
         internal const string AddonHumanName = "#ADDON_NAME#";
 
+        protected static AddonData AddonData { get { return Addon.AddonData; } }
+
         public List<string> ErrorToLookFor { get; protected set; }
 
         public List<string> StackTraceToLookFor { get; protected set; }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SBO.AddonLogic.Addon;
 using SBO.AddonLogic.Model;
 using SBO.Businesslogic;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using SBO.AddonLogic.Addon;
 using SBO.AddonLogic.Model;
 
 namespace SBO.AddonLogic.Model {

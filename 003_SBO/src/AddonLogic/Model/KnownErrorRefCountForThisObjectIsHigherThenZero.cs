@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SBO.AddonLogic.Addon;
 using SBO.AddonLogic.Model;
 
 namespace SBO.AddonLogic.Model {

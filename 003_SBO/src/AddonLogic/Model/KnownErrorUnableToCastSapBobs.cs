@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using SBO.AddonLogic.Addon;
 using SBO.AddonLogic.Model;
 using SBO.Logging;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SBO.AddonLogic.Addon;
 
 namespace SBO.AddonLogic.Model
 {

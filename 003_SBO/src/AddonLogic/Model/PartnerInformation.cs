@@ -1,5 +1,4 @@
 using SBO;
-using SBO.AddonLogic.Controller;
 
 namespace SBO.AddonLogic.Model
 {

@@ -1,4 +1,3 @@
-using SBO.AddonLogic.Addon;
 using SBO.AddonLogic.LRF;
 using SBO.Businesslogic;
 using SBO.UI;
@@ -102,7 +101,7 @@ namespace SBO.AddonLogic.View
                 var textField = EditTexts[TextFields.Text];
                 var pictureBox = PictureBoxes[PictureBox.Image];
 
-                string indicatorPath = System.IO.Path.Combine(Addon.Addon.AddonData.GetAddonResourceFolder(), "help_indicator.bmp");
+                string indicatorPath = System.IO.Path.Combine(Addon.AddonData.GetAddonResourceFolder(), "help_indicator.bmp");
                 if (System.IO.File.Exists(indicatorPath))
                 {
                     // The indicator picture box "X" is hidden by default in the design and is only
@@ -126,7 +125,7 @@ namespace SBO.AddonLogic.View
                     // its designed height.
                     try
                     {
-                        string path = System.IO.Path.Combine(Addon.Addon.AddonData.GetAddonResourceFolder(), imagePath);
+                        string path = System.IO.Path.Combine(Addon.AddonData.GetAddonResourceFolder(), imagePath);
                         if(System.IO.File.Exists(path))
                         {
                             textField.Height = maxTextHeight - pictureBox.Height;

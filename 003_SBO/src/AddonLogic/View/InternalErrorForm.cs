@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using SAPbouiCOM;
-using SBO.Addon;
-using SBO.AddonLogic.Addon;
 using SBO.Enviroment;
 using SBO.UI;
 using SBO.UI.FormItems;
@@ -111,10 +109,10 @@ namespace SBO.AddonLogic.View
                 {
                     // Only marks the subject when the license both reports expired maintenance and
                     // the end date is before today; any failure reading the license is ignored.
-                    if (Addon.Addon.License.Status == SBOLicense.SboLicenseStatus.MaintenanceExpired
-                        && Addon.Addon.License.AdditionalData.MaintenanceTo < DateTime.Today)
+                    if (Addon.License.Status == SBOLicense.SboLicenseStatus.MaintenanceExpired
+                        && Addon.License.AdditionalData.MaintenanceTo < DateTime.Today)
                     {
-                        _subject += string.Format(" [Out of maintenance ({0})]", Addon.Addon.CurrentInstallationId);
+                        _subject += string.Format(" [Out of maintenance ({0})]", Addon.CurrentInstallationId);
                     }
                 }
                 catch
@@ -159,14 +157,14 @@ namespace SBO.AddonLogic.View
                     SboVersionMajor? sapVersionMajor;
                     // Without cached startup information every value falls back to empty, so the
                     // version text reads with blank values.
-                    if (Addon.Addon.CachedStartupInformation != null)
+                    if (Addon.CachedStartupInformation != null)
                     {
-                        _addOnVersion = Addon.Addon.CachedStartupInformation.AddonVersion;
-                        _sapVersionRaw = Addon.Addon.CachedStartupInformation.SapVersionRaw;
-                        sapVersionMajor = Addon.Addon.CachedStartupInformation.SapVersionMajor;
-                        _installationId = Addon.Addon.CachedStartupInformation.InstallationId;
-                        _localization = Addon.Addon.CachedStartupInformation.Localization;
-                        _userName = Addon.Addon.CachedStartupInformation.UserName;
+                        _addOnVersion = Addon.CachedStartupInformation.AddonVersion;
+                        _sapVersionRaw = Addon.CachedStartupInformation.SapVersionRaw;
+                        sapVersionMajor = Addon.CachedStartupInformation.SapVersionMajor;
+                        _installationId = Addon.CachedStartupInformation.InstallationId;
+                        _localization = Addon.CachedStartupInformation.Localization;
+                        _userName = Addon.CachedStartupInformation.UserName;
                     }
                     else
                     {
@@ -193,7 +191,7 @@ namespace SBO.AddonLogic.View
                 try
                 {
                     DateTime now = DateTime.Now;
-                    TimeSpan span = now - Addon.Addon.AddonStartTime;
+                    TimeSpan span = now - Addon.AddonStartTime;
                     dateLoaded = now.ToString(CultureInfo.InvariantCulture) + " (" + Math.Round(span.TotalHours, 2) +
                                  " hours)";
 
@@ -203,7 +201,7 @@ namespace SBO.AddonLogic.View
                     {
                         try
                         {
-                            addonUsed = string.Format("{0} ({1})", Addon.Addon.CurrentCompanyName, Addon.Addon.CurrentDatabaseName);
+                            addonUsed = string.Format("{0} ({1})", Addon.CurrentCompanyName, Addon.CurrentDatabaseName);
                         }
                         catch
                         {
@@ -224,7 +222,7 @@ namespace SBO.AddonLogic.View
 
                         try
                         {
-                            _databaseType = Addon.Addon.CurrentDatabaseType.ToString();
+                            _databaseType = Addon.CurrentDatabaseType.ToString();
                             serverName = _databaseType;
                         }
                         catch
@@ -234,11 +232,11 @@ namespace SBO.AddonLogic.View
 
                         try
                         {
-                            if (Addon.Addon.IsHanaConnection)
+                            if (Addon.IsHanaConnection)
                             {
                                 // Single quotes are doubled because the schema name is placed
                                 // directly into the query text.
-                                string schemaName = (Addon.Addon.CurrentDatabaseName ?? string.Empty).Replace("'", "''");
+                                string schemaName = (Addon.CurrentDatabaseName ?? string.Empty).Replace("'", "''");
                                 // HANA reports column store memory in bytes, divided three times
                                 // by 1024 to get gigabytes, e.g. 2147483648 bytes gives 2.0.
                                 double size = DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsDouble(
