@@ -9,14 +9,13 @@ namespace RendaTo.Control
     public class OverviewController
     {
         /// <summary>
-        /// Turns an event date into text. The (int) cast truncates, so a date of yesterday 10:00,
-        /// which is 0.58 days before today's midnight, shows as "Today". A date of tomorrow gives
-        /// "-1 Days ago".
+        /// Turns an event date into text by calendar days, so yesterday 10:00 shows as "Yesterday".
+        /// A date of tomorrow gives "-1 Days ago".
         /// </summary>
         public string NumberOfDaysAgo(DateTime date, string time)
         {
             DateTime today = DateTime.Today;
-            int res = (int)(today.Date - date).TotalDays;
+            int res = (int)(today.Date - date.Date).TotalDays;
 
             switch (res)
             {

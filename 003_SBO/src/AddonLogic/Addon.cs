@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using SAPbouiCOM;
+using SBO.AddonLogic.Control;
+using SBO.AddonLogic.Model;
+using SBO.Enviroment;
+using SBO.Logging;
+using SBO.UI;
+using SBOLicense;
+
+namespace SBO.AddonLogic
+{
+    /// <summary>
+    /// The running add-on. Start connects to the client, reads the licence, sets the modules up and routes the client's
+    /// events to them; Run waits until the client shuts the add-on down.
+    /// </summary>
+    public static partial class Addon
+    {
+        private const string LicenseDoesNotExistText = "No license exists for this add-on.";
+        private static readonly Assembly SboAssembly = typeof(Addon).Assembly;
+        private static readonly ManualResetEvent Stopped = new ManualResetEvent(true);
+        private static readonly List<ModuleAdapter> Modules = new List<ModuleAdapter>();
+        private static readonly Dictionary<ModuleAdapter, AddonEventFilter> ModuleFilters = new Dictionary<ModuleAdapter, AddonEventFilter>();
+        private static readonly ModuleFormCollection SboForms = new ModuleFormCollection();
+        private static AddonEventFilter _deadFormFilter = new AddonEventFilter();
+        private static Application _application;
+        private static bool _starting;
+
+        public static AddonData AddonData { get; private set; }
+
+        public static List<IModule> AddonModules { get; private set; } = new List<IModule>();
+
+        public static BoLanguages CurrentRunningLanguage { get; private set; }
+
+        /// <summary>
+        /// Language part of the form cache file names, e.g. 3 for ln_English.
+        /// </summary>
+        public static int LanguageIdentifier
+        {
+            get { return (int)CurrentRunningLanguage; }
+        }
+
+        public static License License { get; private set; }
+
+        public static string CurrentInstallationId { get; private set; }
+
+        public static CachedStartupInformation CachedStartupInformation { get; private set; }
+
+        public static DateTime AddonStartTime { get; private set; }
+
+        public static string CurrentCompanyName { get; private set; }
+
+        public static string CurrentDatabaseName { get; private set; }
+
+        public static string CurrentUsername { get; private set; }
+
+        public static SAPbobsCOM.BoDataServerTypes CurrentDatabaseType { get; private set; }
+
+        public static bool IsHanaConnection { get; private set; }
+
+        /// <summary>
+        /// Connects to the client and its company, checks the licence, runs the modules' setup hooks and subscribes the
+        /// client's events. Returns false (after showing the error) when the start fails. Does not block: see Run.
+        /// </summary>
+        public static bool Start(string connectionString, AddonData addonData, params ModuleAdapter[] modules)
+        {
+            if (_application != null)
+                Detach();
+            _starting = true;
+            AddonStartTime = DateTime.Now;
+            AddonData = addonData;
+            try
+            {
+                Connect(connectionString);
+                ModuleFormAdapterExFormController.RegisterSboFunctionFormsWithAttributeAutomatically(addonData);
+                SboForms.Clear();
+                ModuleFormAdapterController.FindAndRegisterForms(SboAssembly, SboForms, addonData);
+                CheckLicense(modules);
+                SetupModules();
+                Stopped.Reset();
+                Attach();
+                Each(x => x.PostStartup());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+                return false;
+            }
+            finally
+            {
+                _starting = false;
+            }
+        }
+
+        /// <summary>
+        /// Blocks until the client's shutdown (or company change / server termination) ends the add-on; returns at once
+        /// when no add-on is running.
+        /// </summary>
+        public static void Run()
+        {
+            Stopped.WaitOne();
+        }
+
+        internal static bool IsFormTypeOfModule(ModuleAdapter module, string formType)
+        {
+            AddonEventFilter filter;
+            return ModuleFilters.TryGetValue(module, out filter) && filter.Entries.Any(x => x.FormType == formType);
+        }
+
+        private static void Connect(string connectionString)
+        {
+            _application = SBO.UI.Connection.Connect(connectionString);
+            AddonData.ConnectedToUi = true;
+            var uiCompany = _application.Company;
+            CurrentRunningLanguage = _application.Language;
+            CurrentUsername = uiCompany.UserName;
+            CurrentCompanyName = uiCompany.Name;
+            CurrentDatabaseName = uiCompany.DatabaseName;
+            CurrentInstallationId = uiCompany.InstallationId;
+
+            var company = (SAPbobsCOM.Company)uiCompany.GetDICompany();
+            SBO.DI.Connection.Connect(company);
+            AddonData.ConnectedToDi = company.Connected;
+            CurrentDatabaseType = company.DbServerType;
+            IsHanaConnection = CurrentDatabaseType == SAPbobsCOM.BoDataServerTypes.dst_HANADB;
+            SboVersion.Raw = company.Version;
+            var major = (SboVersionMajor)(SboVersion.Raw / 10000);
+            CachedStartupInformation = new CachedStartupInformation(CurrentRunningLanguage.ToString(), CurrentDatabaseName,
+                Convert.ToString(AddonData.AddOnVersion), SboVersion.Raw,
+                Enum.IsDefined(typeof(SboVersionMajor), major) ? major : (SboVersionMajor?)null, CurrentUsername, CurrentInstallationId);
+        }
+
+        /// <summary>
+        /// There is no licence data here, so the result is LicenseDoesNotExist. A module that requires its own licence
+        /// component runs only when the licence holds a valid one; the others learn the status through PostLicenseCheck.
+        /// </summary>
+        private static void CheckLicense(IEnumerable<ModuleAdapter> modules)
+        {
+            License = LicenseController.CreateLicenseDoesNotExistLicense(LicenseDoesNotExistText);
+            Modules.Clear();
+            foreach (var module in modules)
+            {
+                if (module.ModuleLicenseCheck && !LicenseController.IsComponentValid(module.ModuleProductIdentifier, License))
+                    Notification.StatusbarWarning(string.Format("{0}: module {1} is not licensed ({2})",
+                        AddonData.AddonHumanName, module.ModuleProductIdentifier, License.InvalidReasonText));
+                else
+                    Modules.Add(module);
+            }
+            AddonModules = Modules.Cast<IModule>().ToList();
+            Each(x => x.PostLicenseCheck(License.Status));
+        }
+
+        private static void SetupModules()
+        {
+            var metadataChanges = false;
+            Each(x => x.SetupTables(ref metadataChanges));
+            Each(x => x.SetupFields(ref metadataChanges));
+            Each(x => x.SetupUDO(ref metadataChanges));
+            Each(x => x.SetupKeys(ref metadataChanges));
+            if (metadataChanges)
+                Log.WriteDefaultLogEntry(AddonData.AddonHumanName + " changed the database structure");
+            Each(x => x.SetupData());
+            Each(x =>
+            {
+                x.RegisterModuleFormsAutomatically(x);
+                x.RegisterHostedB1FormsAutomatically(x);
+                ModuleFormAdapterExFormController.RegisterFormsWithAttributeAutomatically(x);
+            });
+            Each(x =>
+            {
+                x.SetupLanguageAutomatically(x);
+                x.SetupLanguage();
+            });
+            Each(x => x.SetupMenuItems());
+            ModuleFilters.Clear();
+            var formFilter = ModuleFormAdapterExFormController.SetupEventFilter();
+            Each(x =>
+            {
+                // A module's filter also covers the extended forms (B1Form attribute) of its own assembly.
+                var formTypes = x.GetType().Assembly.GetTypes().Where(t => typeof(IModuleFormEx).IsAssignableFrom(t) && !t.IsAbstract)
+                    .Select(t => Attribute.GetCustomAttribute(t, typeof(B1FormAttribute)) as B1FormAttribute)
+                    .Where(a => a != null).Select(a => a.FormType).ToList();
+                var filter = new AddonEventFilter();
+                filter.Entries.AddRange(x.EventFilter.Entries);
+                var ownFilter = x.SetupEventFilter();
+                if (ownFilter != null)
+                    filter.Entries.AddRange(ownFilter.Entries);
+                filter.Entries.AddRange(formFilter.Entries.Where(e => formTypes.Contains(e.FormType)));
+                ModuleFilters[x] = filter;
+            });
+            // Declaration only: the trees are not written into the company's authorizations.
+            Each(x => x.SetupUserPermissionTree());
+            Each(x => x.SetupWidgets());
+            Each(x => x.SetupLastValueItems());
+            ModuleFormAdapterExFormController.DeadFormActions.Clear();
+            Each(x => ModuleFormAdapterExFormController.DeadFormActions.AddRange(x.SetupDebugDeadFormActions() ?? new List<DeadFormAction>()));
+            // Forms of a registered type that are open now belong to an earlier run of the add-on.
+            ModuleFormAdapterExFormController.MarkCurrentOpenFormsAsDead();
+            _deadFormFilter = new AddonEventFilter();
+            ModuleFormAdapterExFormController.SetupEventFilterForDeadForms(_deadFormFilter);
+        }
+
+        private static void Shutdown(bool fullShutdown)
+        {
+            if (!fullShutdown)
+                Each(x => x.RemoveMenuItems());
+            Each(x => x.EventShutdown(fullShutdown));
+            Detach();
+            Stopped.Set();
+        }
+
+        /// <summary>
+        /// Runs the action for every running module (optionally only those whose filter covers the event); an exception
+        /// of one module is shown and does not stop the others.
+        /// </summary>
+        private static void Each(Action<ModuleAdapter> action, Func<ModuleAdapter, bool> covers = null)
+        {
+            foreach (var module in Modules.ToList())
+            {
+                if (covers == null || covers(module))
+                    Guard(() => action(module));
+            }
+        }
+
+        private static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,304 @@
+// Stand-in for the SAP Business One client's UI API (SAPbouiCOM): the connection, the application and the user's actions.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace SAPbouiCOM
+{
+    public class SboGuiApi
+    {
+        private bool _connected;
+
+        public void Connect(string connectionString)
+        {
+            if (string.IsNullOrEmpty(connectionString))
+                throw Application.Error("Connection - The connection string is not valid  [66000-84]");
+            _connected = true;
+        }
+
+        public Application GetApplication(int AppId = -1)
+        {
+            if (!_connected)
+                throw Application.Error("Connection - Not connected");
+            return Application.Instance;
+        }
+    }
+
+    /// <summary>
+    /// The client: its open forms and its events. The Raise*/User* methods act as the user does in the client.
+    /// </summary>
+    public class Application
+    {
+        internal static readonly Application Instance = new Application();
+        private readonly Dictionary<string, int> _nextSerial = new Dictionary<string, int>();
+
+        private Application()
+        {
+            Forms = new Forms(this);
+        }
+
+        public Forms Forms { get; private set; }
+        public Desktop Desktop { get; } = new Desktop();
+        public Company Company { get; } = new Company();
+        public StatusBar StatusBar { get; } = new StatusBar();
+        public BoLanguages Language { get; set; } = BoLanguages.ln_English;
+        public int AppId { get; } = Process.GetCurrentProcess().Id;
+
+        /// <summary>Stand-in hook: the button the user presses in the next message box (1-based); null = the default button.</summary>
+        public int? NextMessageBoxAnswer { get; set; }
+
+        /// <summary>Stand-in hook: the text of the last message box shown.</summary>
+        public string LastMessageBoxText { get; private set; }
+
+        /// <summary>Stand-in hook: the objects the user opened through linked buttons (type, key).</summary>
+        public List<KeyValuePair<BoLinkedObject, string>> OpenedLinks { get; } = new List<KeyValuePair<BoLinkedObject, string>>();
+
+        public event _IApplicationEvents_ItemEventEventHandler ItemEvent;
+        public event _IApplicationEvents_MenuEventEventHandler MenuEvent;
+        public event _IApplicationEvents_FormDataEventEventHandler FormDataEvent;
+        public event _IApplicationEvents_RightClickEventEventHandler RightClickEvent;
+        public event _IApplicationEvents_PrintEventEventHandler PrintEvent;
+        public event _IApplicationEvents_ReportDataEventEventHandler ReportDataEvent;
+        public event _IApplicationEvents_ProgressBarEventEventHandler ProgressBarEvent;
+        public event _IApplicationEvents_WidgetEventEventHandler WidgetEvent;
+        public event _IApplicationEvents_StatusBarEventEventHandler StatusBarEvent;
+        public event _IApplicationEvents_AppEventEventHandler AppEvent;
+
+        public object CreateObject(BoCreatableObjectType Object)
+        {
+            return new FormCreationParams();
+        }
+
+        public void ActivateMenuItem(string MenuUID)
+        {
+            Pair(before =>
+            {
+                var e = new SAPbouiCOM.MenuEvent { MenuUID = MenuUID, BeforeAction = before };
+                return Fire(MenuEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        public int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "")
+        {
+            LastMessageBoxText = Text;
+            var answer = NextMessageBoxAnswer ?? DefaultBtn;
+            NextMessageBoxAnswer = null;
+            return answer;
+        }
+
+        /// <summary>The user opens a form of the client itself (e.g. "285"): et_FORM_LOAD before and after; null when a handler cancels.</summary>
+        public Form UserOpensSystemForm(string formType)
+        {
+            var form = Forms.Create(null, formType, true);
+            if (!form.RaiseItem(BoEventTypes.et_FORM_LOAD, true))
+            {
+                Forms.Remove(form);
+                return null;
+            }
+            form.Visible = true;
+            form.RaiseItem(BoEventTypes.et_FORM_LOAD, false);
+            return form;
+        }
+
+        /// <summary>
+        /// The user enters a text into an edit field (et_VALIDATE) or picks a value of a combo box (et_COMBO_SELECT). The bound
+        /// value is written; an item that affects the form mode turns OK mode into UPDATE mode. False when a handler cancels.
+        /// </summary>
+        public bool UserTypes(string FormUID, string ItemUID, string Text)
+        {
+            var form = Forms.Item(FormUID);
+            var item = form.Items.Item(ItemUID);
+            var combo = item.Specific as ComboBox;
+            var edit = item.Specific as EditText;
+            if (combo == null && edit == null || !item.Enabled)
+                throw Error("Item - Can't set value on item because the item can't get focus");
+            form.ActiveItem = ItemUID;
+            var type = combo != null ? BoEventTypes.et_COMBO_SELECT : BoEventTypes.et_VALIDATE;
+            var old = combo != null ? combo.Value : edit.Value;
+            if (combo != null)
+                combo.SetValue(Text);
+            else
+                edit.Value = Text;
+            if (!form.RaiseItem(type, true, ItemUID))
+            {
+                if (combo != null)
+                    combo.SetValue(old);
+                else
+                    edit.Value = old;
+                return false;
+            }
+            if (item.AffectsFormMode && form.Mode == BoFormMode.fm_OK_MODE)
+                form.Mode = BoFormMode.fm_UPDATE_MODE;
+            form.RaiseItem(type, false, ItemUID);
+            return true;
+        }
+
+        public bool UserRightClicks(string FormUID, string ItemUID = "", string ColUID = "", int Row = -1)
+        {
+            return Pair(before =>
+            {
+                var e = new ContextMenuInfo
+                {
+                    FormUID = FormUID, ItemUID = ItemUID, ColUID = ColUID, Row = Row, EventType = BoEventTypes.et_RIGHT_CLICK,
+                    BeforeAction = before, ActionSuccess = !before
+                };
+                return Fire(RightClickEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        /// <summary>The user adds, updates, deletes or loads the form's record (et_FORM_DATA_*).</summary>
+        public bool RaiseFormDataEvent(string FormUID, BoEventTypes EventType, string ObjectKey = "")
+        {
+            var form = Forms.Item(FormUID);
+            var type = form.BusinessObject.Type;
+            var done = Pair(before =>
+            {
+                var e = new BusinessObjectInfo
+                {
+                    FormUID = FormUID, FormTypeEx = form.TypeEx, EventType = EventType, BeforeAction = before,
+                    ActionSuccess = !before, ObjectKey = ObjectKey, Type = type
+                };
+                return Fire(FormDataEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+            if (done && EventType == BoEventTypes.et_FORM_DATA_ADD)
+                lock (_nextSerial)
+                    _nextSerial[type] = NextSerialNumber(type) + 1;
+            return done;
+        }
+
+        public bool RaisePrintEvent(string FormUID, BoEventTypes EventType = BoEventTypes.et_PRINT)
+        {
+            return Pair(before =>
+            {
+                var e = new PrintEventInfo { FormUID = FormUID, EventType = EventType, BeforeAction = before };
+                return Fire(PrintEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        public bool RaiseReportDataEvent(string FormUID, BoEventTypes EventType = BoEventTypes.et_PRINT_DATA)
+        {
+            return Pair(before =>
+            {
+                var e = new ReportDataInfo { FormUID = FormUID, EventType = EventType, BeforeAction = before };
+                return Fire(ReportDataEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        public bool RaiseProgressBarEvent(BoEventTypes EventType = BoEventTypes.et_PROGRESS_BAR)
+        {
+            return Pair(before =>
+            {
+                var e = new SAPbouiCOM.ProgressBarEvent { EventType = EventType, BeforeAction = before };
+                return Fire(ProgressBarEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        public bool RaiseWidgetEvent(string WidgetUID, string WidgetType, BoEventTypes EventType = BoEventTypes.et_WIDGET)
+        {
+            return Pair(before =>
+            {
+                var e = new WidgetData { WidgetUID = WidgetUID, WidgetType = WidgetType, EventType = EventType, BeforeAction = before };
+                return Fire(WidgetEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        public void RaiseAppEvent(BoAppEventTypes EventType)
+        {
+            AppEvent?.Invoke(EventType);
+        }
+
+        internal void RaiseStatusBar(string text, BoStatusBarMessageType type)
+        {
+            StatusBarEvent?.Invoke(text, type);
+        }
+
+        internal bool RaiseItem(string formUid, SAPbouiCOM.ItemEvent e)
+        {
+            return Fire(ItemEvent, h => { bool b; h(formUid, ref e, out b); return b; });
+        }
+
+        internal int NextSerialNumber(string objectType)
+        {
+            int next;
+            lock (_nextSerial)
+                return _nextSerial.TryGetValue(objectType ?? "", out next) ? next : 1;
+        }
+
+        internal static COMException Error(string message)
+        {
+            return new COMException(message, unchecked((int)0x80004005));
+        }
+
+        /// <summary>Raises the before event, and the after event unless a handler cancelled.</summary>
+        internal static bool Pair(Func<bool, bool> raise)
+        {
+            if (!raise(true))
+                return false;
+            raise(false);
+            return true;
+        }
+
+        private static bool Fire<T>(T handlers, Func<T, bool> call) where T : class
+        {
+            var ok = true;
+            if (handlers != null)
+                foreach (var d in ((Delegate)(object)handlers).GetInvocationList())
+                    ok &= call((T)(object)d);
+            return ok;
+        }
+    }
+
+    public class Company
+    {
+        private SAPbobsCOM.Company _di;
+
+        public string UserName { get; set; } = Environment.UserName;
+        public string Name => Di().CompanyName;
+        public string DatabaseName => Path.GetFileNameWithoutExtension(Di().CompanyDB);
+        public string InstallationId { get; set; } = "";
+
+        public object GetDICompany()
+        {
+            return Di();
+        }
+
+        private SAPbobsCOM.Company Di()
+        {
+            lock (this)
+            {
+                if (_di == null)
+                {
+                    _di = new SAPbobsCOM.Company();
+                    _di.Connect();
+                }
+                return _di;
+            }
+        }
+    }
+
+    public class Desktop
+    {
+        public int Width { get; set; } = 1920;
+        public int Height { get; set; } = 1040;
+    }
+
+    public class StatusBar
+    {
+        /// <summary>Stand-in hook: the last text shown in the status bar and its type.</summary>
+        public string LastText { get; private set; }
+        public BoStatusBarMessageType LastType { get; private set; }
+
+        public void SetText(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Short, BoStatusBarMessageType Type = BoStatusBarMessageType.smt_Error)
+        {
+            LastText = Text;
+            LastType = Type;
+            Application.Instance.RaiseStatusBar(Text, Type);
+        }
+    }
+
+    public class Menus
+    {
+    }
+}
