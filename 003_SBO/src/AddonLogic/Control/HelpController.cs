@@ -39,7 +39,7 @@ namespace SBO.AddonLogic.Control
 
         /// <summary>
         /// Opens OverwrittenHelpFileName, or &lt;ProductIdentifier&gt;.chm in the add-on's DocumentationFolder; a bare file
-        /// name is taken from that folder. A topic opens a .chm page (ms-its) or an anchor of other files.
+        /// name is taken from that folder. A topic opens a page of a .chm file (ms-its) or an anchor of a URL.
         /// </summary>
         public static void LaunchHelpFileIfRequired(IModule module, HelpEventArgs e)
         {
@@ -52,10 +52,10 @@ namespace SBO.AddonLogic.Control
                 file = addonData.ProductIdentifier + ".chm";
             if (file.IndexOfAny(new[] { '\\', '/', ':' }) < 0)
                 file = addonData.GetAddonDocumentationFolder() + "\\" + file;
-            if (!string.IsNullOrEmpty(e.TopicId))
-                file = file.EndsWith(".chm", StringComparison.OrdinalIgnoreCase)
-                    ? "ms-its:" + file + "::/" + e.TopicId + ".htm"
-                    : file + "#" + e.TopicId;
+            if (!string.IsNullOrEmpty(e.TopicId) && file.EndsWith(".chm", StringComparison.OrdinalIgnoreCase))
+                file = "ms-its:" + file + "::/" + e.TopicId + ".htm";
+            else if (!string.IsNullOrEmpty(e.TopicId) && file.Contains("://"))
+                file += "#" + e.TopicId;
             ExternalLauncher.Run(file);
         }
 
