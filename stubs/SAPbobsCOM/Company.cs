@@ -33,7 +33,8 @@ namespace SAPbobsCOM
             "OLNG Code:i Name", "OMRC FirmCode:i FirmName", "OSTC Code Name ValidForAR",
             "NNM1 Series:i SeriesName ObjectCode", "OPRJ PrjCode PrjName", "OOCR OcrCode OcrName",
             "OSHP TrnspCode:i TrnspName", "OIDC Code Name", "OPYM PayMethCod Descript Type", "OCLT Code:i Name",
-            "OUSR INTERNAL_K:i USER_CODE U_NAME GROUPS:i", "OUDP Code:i Name", "OHTR reasonID:i name", "OUBR Code:i Name",
+            "OUSR INTERNAL_K:i USER_CODE U_NAME GROUPS:i", "OUPT PermId Name ParentID", "UPT1 PermId FormId", "USR3 UserLink:i PermId Permission",
+            "OUDP Code:i Name", "OHTR reasonID:i name", "OUBR Code:i Name",
             "OHTY typeID:i name", "OHTM teamID:i name", "OHPS posID:i name", "OHST statusID:i name", "OHED edType:i name",
             "OBGD BgdCode BgdName", "OWHS WhsCode WhsName", "OEXD ExpnsCode:i ExpnsName",
             "OHEM empID:i U_BOY_RA_USER U_BOY_RA_PASS U_BOY_RA_ROLE:i",
@@ -59,7 +60,9 @@ namespace SAPbobsCOM
         {
             var path = Environment.GetEnvironmentVariable("SBO_DI_DATABASE");
             CompanyDB = string.IsNullOrEmpty(path) ? Path.Combine(Path.GetTempPath(), "sbo-company.sqlite") : path;
-            DbServerType = BoDataServerTypes.dst_MSSQL2016;
+            BoDataServerTypes serverType;
+            DbServerType = Enum.TryParse(Environment.GetEnvironmentVariable("SBO_DI_SERVER_TYPE"), out serverType)
+                ? serverType : BoDataServerTypes.dst_MSSQL2016;
             UserName = Environment.UserName;
         }
 
@@ -69,7 +72,8 @@ namespace SAPbobsCOM
         public string CompanyDB { get; set; }
 
         /// <summary>
-        /// The server type reported to the add-on (dst_HANADB makes the framework translate its SQL).
+        /// The server type reported to the add-on (dst_HANADB makes the framework translate its SQL); by default the
+        /// environment variable SBO_DI_SERVER_TYPE (a member name), else dst_MSSQL2016.
         /// </summary>
         public BoDataServerTypes DbServerType { get; set; }
 

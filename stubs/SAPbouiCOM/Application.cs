@@ -264,14 +264,16 @@ namespace SAPbouiCOM
             return Di();
         }
 
+        /// <summary>The company of the database that SBO_DI_DATABASE names now (the user logs on to another one when it changes).</summary>
         private SAPbobsCOM.Company Di()
         {
             lock (this)
             {
-                if (_di == null)
+                var company = new SAPbobsCOM.Company();
+                if (_di == null || _di.CompanyDB != company.CompanyDB)
                 {
-                    _di = new SAPbobsCOM.Company();
-                    _di.Connect();
+                    company.Connect();
+                    _di = company;
                 }
                 return _di;
             }

@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using SAPbouiCOM;
 using SBO.AddonLogic.Control;
+using SBO.AddonLogic.Entities;
 using SBO.AddonLogic.Model;
+using SBO.DI;
 using SBO.Enviroment;
 using SBO.Logging;
 using SBO.UI;
@@ -75,6 +78,8 @@ namespace SBO.AddonLogic
             try
             {
                 Connect(connectionString);
+                // A new run knows none of the forms that are open in the client (an earlier run's forms are marked dead).
+                ModuleFormAdapterExFormController.ModuleForms.Clear();
                 ModuleFormAdapterExFormController.RegisterSboFunctionFormsWithAttributeAutomatically(addonData);
                 SboForms.Clear();
                 ModuleFormAdapterController.FindAndRegisterForms(SboAssembly, SboForms, addonData);
@@ -190,10 +195,14 @@ namespace SBO.AddonLogic
                 if (ownFilter != null)
                     filter.Entries.AddRange(ownFilter.Entries);
                 filter.Entries.AddRange(formFilter.Entries.Where(e => formTypes.Contains(e.FormType)));
+                // Anchors and hosted controls follow every resize; a double click in the history window (form 285)
+                // can open an older version of a record of the module's forms.
+                filter.Entries.AddRange(formTypes.Select(t => new AddonFilterEntry(BoEventTypes.et_FORM_RESIZE, t)));
+                if (formTypes.Count > 0)
+                    filter.Entries.Add(new AddonFilterEntry(BoEventTypes.et_DOUBLE_CLICK, "285") { ItemUid = "3" });
                 ModuleFilters[x] = filter;
             });
-            // Declaration only: the trees are not written into the company's authorizations.
-            Each(x => x.SetupUserPermissionTree());
+            Each(x => RegisterPermissionTree(x.SetupUserPermissionTree()));
             Each(x => x.SetupWidgets());
             Each(x => x.SetupLastValueItems());
             ModuleFormAdapterExFormController.DeadFormActions.Clear();
@@ -202,6 +211,39 @@ namespace SBO.AddonLogic
             ModuleFormAdapterExFormController.MarkCurrentOpenFormsAsDead();
             _deadFormFilter = new AddonEventFilter();
             ModuleFormAdapterExFormController.SetupEventFilterForDeadForms(_deadFormFilter);
+        }
+
+        /// <summary>
+        /// Writes a module's permission tree into the company's user authorizations once: each entry into OUPT (below its
+        /// parent), its form types into UPT1 and every user's default access into USR3 (F = full, N = none). Entries that
+        /// exist already keep what the users' administrator set.
+        /// </summary>
+        private static void RegisterPermissionTree(PermissionTree tree)
+        {
+            if (tree != null)
+                tree.Children.ForEach(x => RegisterPermission(x, tree.Parent));
+        }
+
+        private static void RegisterPermission(PermissionEntry entry, string parentId)
+        {
+            var id = new B1RecordsetCommandParameter("id", entry.Id);
+            if (Sql("SELECT COUNT(*) AS N FROM OUPT WHERE PermId = @id", id).GetValueAsInteger("N") == 0)
+            {
+                Sql("INSERT INTO OUPT (PermId, Name, ParentID) VALUES (@id, @name, @parent)", id,
+                    new B1RecordsetCommandParameter("name", entry.Name), new B1RecordsetCommandParameter("parent", parentId));
+                foreach (var formType in entry.FormTypes ?? new List<string>())
+                    Sql("INSERT INTO UPT1 (PermId, FormId) VALUES (@id, @form)", id, new B1RecordsetCommandParameter("form", formType));
+                Sql("INSERT INTO USR3 (UserLink, PermId, Permission) SELECT INTERNAL_K, @id, @access FROM OUSR", id,
+                    new B1RecordsetCommandParameter("access", entry.DefaultFullAccess ? "F" : "N"));
+            }
+            foreach (var child in entry.Children ?? new PermissionEntry[0])
+                RegisterPermission(child, entry.Id);
+        }
+
+        private static B1Recordset Sql(string sql, params B1RecordsetCommandParameter[] parameters)
+        {
+            var command = new B1RecordsetCommand(new StringBuilder(sql)) { Parameters = parameters.ToList() };
+            return new B1Recordset(command.GetSqlToExecute());
         }
 
         private static void Shutdown(bool fullShutdown)

@@ -12,12 +12,11 @@ namespace SBO.Logging
     /// </summary>
     public static class Log
     {
-        private const long MaxLogSize = 1024 * 1024;
         private static readonly object Sync = new object();
 
         /// <summary>
-        /// Appends one entry. A log over 1 MB or one that is no longer readable is first archived as
-        /// Eventlog-yyyyMMdd-HHmmss-fff.xml. Never throws: callers log from catch blocks.
+        /// Appends one entry; a log that is no longer readable is first archived as Eventlog-yyyyMMdd-HHmmss-fff.xml.
+        /// Never throws: callers log from catch blocks.
         /// </summary>
         public static void WriteDefaultLogEntry(string message, LogEntryType type = LogEntryType.Information)
         {
@@ -69,8 +68,6 @@ namespace SBO.Logging
         {
             try
             {
-                if (new FileInfo(file).Length > MaxLogSize)
-                    return false;
                 doc.Load(file);
                 return doc.DocumentElement != null && doc.DocumentElement.Name == "Events";
             }

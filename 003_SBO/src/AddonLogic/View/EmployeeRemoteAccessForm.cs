@@ -186,8 +186,8 @@ namespace SBO.AddonLogic.View
                 eventForm.Close();
 
                 // The parent may already be closed; then only the success message is shown.
-                var parentForm = B1Form.GetForm(parentFormUniqueId);
-                if (parentForm != null)
+                B1Form parentForm;
+                if (B1Form.IsFormOpen(parentFormUniqueId, false, out parentForm))
                 {
                     // Reloads the parent by finding the same employee: find mode, employee id into
                     // item 33, then press button 2. Freeze hides the intermediate redraws.

@@ -324,16 +324,17 @@ namespace SBO.DI.Metadata
                 // The comparison uses the sanitised title, but NeedChanges ignores the name, so a
                 // title change alone never triggers an update.
                 bool updateUdo = existingUdo.NeedChanges(RemoveInvalidCharsFromTitleDueToSdkLimitation(name), isDelete, logTable);
-                if (updateUdo)
-                {
-                    UpdateUdo(existingUdo, uid, name, isDelete, logTable, udoLines, ref metadataChanges);
-                }
 
-                // Runs after UpdateUdo because UpdateUdo replaces entry.Lines, and LinesHasChanged
-                // reads that list.
+                // Runs before UpdateUdo because UpdateUdo replaces entry.Lines with udoLines, and
+                // LinesHasChanged reads that list.
                 if (udoLines != null && LinesHasChanged(existingUdo, udoLines))
                 {
                     UpdateUdoLines(existingUdo, udoLines, ref metadataChanges);
+                }
+
+                if (updateUdo)
+                {
+                    UpdateUdo(existingUdo, uid, name, isDelete, logTable, udoLines, ref metadataChanges);
                 }
 
                 return;

@@ -145,9 +145,7 @@ namespace SBO.DI.Metadata
                     }
                     else
                     {
-                        // field is a List, so ToString() yields the type name rather than the
-                        // column names.
-                        throw new UdkException("Error adding udk", keyName, tableName, field.ToString(), unique, GetLastError.ErrorNumberAndDescription);
+                        throw new UdkException("Error adding udk", keyName, tableName, string.Join(", ", field.ToArray()), unique, GetLastError.ErrorNumberAndDescription);
                     }
                 }
             }

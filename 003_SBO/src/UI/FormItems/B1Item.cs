@@ -114,13 +114,13 @@ namespace SBO.UI.FormItems
         }
 
         /// <summary>
-        /// Links the item to another item (e.g. a label to its field). The item takes over the panes of the other item.
+        /// Links the item to another item (e.g. a label to its field). The other item takes over the panes of this item.
         /// </summary>
         public void LinkTo(B1Item other)
         {
             InnerItem.LinkTo = other.UniqueID;
-            InnerItem.FromPane = other.InnerItem.FromPane;
-            InnerItem.ToPane = other.InnerItem.ToPane;
+            other.InnerItem.FromPane = InnerItem.FromPane;
+            other.InnerItem.ToPane = InnerItem.ToPane;
         }
 
         public void LinkTo(string otherUid)
