@@ -11,26 +11,24 @@ namespace SAPbobsCOM
         internal BusinessPartners(Company company)
         {
             _company = company;
-            CardCode = CardName = Country = BillToState = string.Empty;
+            CardCode = Country = BillToState = string.Empty;
         }
 
         public string CardCode { get; set; }
-        public string CardName { get; set; }
         public string Country { get; set; }
         public string BillToState { get; set; }
 
         public bool GetByKey(string CardCode)
         {
-            var bp = _company.Query("SELECT CardCode, CardName, Country, State1 FROM OCRD WHERE CardCode = @p0", CardCode);
+            var bp = _company.Query("SELECT CardCode, Country, State1 FROM OCRD WHERE CardCode = @p0", CardCode);
             if (bp.RecordCount == 0)
             {
                 _company.Fail(-1, "No business partner " + CardCode);
                 return false;
             }
             this.CardCode = bp.Value(0).ToString();
-            CardName = bp.Value(1).ToString();
-            Country = bp.Value(2).ToString();
-            BillToState = bp.Value(3).ToString();
+            Country = bp.Value(1).ToString();
+            BillToState = bp.Value(2).ToString();
             return true;
         }
     }

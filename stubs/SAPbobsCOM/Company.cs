@@ -63,7 +63,6 @@ namespace SAPbobsCOM
             BoDataServerTypes serverType;
             DbServerType = Enum.TryParse(Environment.GetEnvironmentVariable("SBO_DI_SERVER_TYPE"), out serverType)
                 ? serverType : BoDataServerTypes.dst_MSSQL2016;
-            UserName = Environment.UserName;
         }
 
         /// <summary>
@@ -76,8 +75,6 @@ namespace SAPbobsCOM
         /// environment variable SBO_DI_SERVER_TYPE (a member name), else dst_MSSQL2016.
         /// </summary>
         public BoDataServerTypes DbServerType { get; set; }
-
-        public string UserName { get; set; }
 
         public bool Connected
         {
@@ -159,16 +156,6 @@ namespace SAPbobsCOM
         {
             errCode = _lastErrorCode;
             errMsg = _lastErrorDescription;
-        }
-
-        public int GetLastErrorCode()
-        {
-            return _lastErrorCode;
-        }
-
-        public string GetLastErrorDescription()
-        {
-            return _lastErrorDescription;
         }
 
         /// <summary>

@@ -22,7 +22,6 @@ namespace SAPbobsCOM
 
         private readonly Company _company;
         private string[] _names = new string[0];
-        private string[] _types = new string[0];
         private List<object[]> _rows = new List<object[]>();
         private int _position;
 
@@ -163,7 +162,6 @@ namespace SAPbobsCOM
                             rows.Add(Enumerable.Range(0, names.Length).Select(i => ReadValue(reader, i, types[i])).ToArray());
                         }
                         _names = names;
-                        _types = types;
                         _rows = rows;
                         _position = 0;
                     }

@@ -28,8 +28,7 @@ namespace SAPbobsCOM
         /// </summary>
         public Recordset GetBPList(BoCardTypes CardType)
         {
-            var type = CardType == BoCardTypes.cCustomer ? "C" : CardType == BoCardTypes.cSupplier ? "S" : "L";
-            return _company.Query("SELECT CardCode, CardName FROM OCRD WHERE CardType = @p0", type);
+            return _company.Query("SELECT CardCode, CardName FROM OCRD WHERE CardType = @p0", "CSL".Substring((int)CardType, 1));
         }
 
         public Recordset GetUserList()

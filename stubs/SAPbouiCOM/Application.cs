@@ -135,19 +135,6 @@ namespace SAPbouiCOM
             return true;
         }
 
-        public bool UserRightClicks(string FormUID, string ItemUID = "", string ColUID = "", int Row = -1)
-        {
-            return Pair(before =>
-            {
-                var e = new ContextMenuInfo
-                {
-                    FormUID = FormUID, ItemUID = ItemUID, ColUID = ColUID, Row = Row, EventType = BoEventTypes.et_RIGHT_CLICK,
-                    BeforeAction = before, ActionSuccess = !before
-                };
-                return Fire(RightClickEvent, h => { bool b; h(ref e, out b); return b; });
-            });
-        }
-
         /// <summary>The user adds, updates, deletes or loads the form's record (et_FORM_DATA_*).</summary>
         public bool RaiseFormDataEvent(string FormUID, BoEventTypes EventType, string ObjectKey = "")
         {
@@ -157,8 +144,7 @@ namespace SAPbouiCOM
             {
                 var e = new BusinessObjectInfo
                 {
-                    FormUID = FormUID, FormTypeEx = form.TypeEx, EventType = EventType, BeforeAction = before,
-                    ActionSuccess = !before, ObjectKey = ObjectKey, Type = type
+                    FormUID = FormUID, FormTypeEx = form.TypeEx, EventType = EventType, BeforeAction = before, ObjectKey = ObjectKey
                 };
                 return Fire(FormDataEvent, h => { bool b; h(ref e, out b); return b; });
             });
@@ -166,42 +152,6 @@ namespace SAPbouiCOM
                 lock (_nextSerial)
                     _nextSerial[type] = NextSerialNumber(type) + 1;
             return done;
-        }
-
-        public bool RaisePrintEvent(string FormUID, BoEventTypes EventType = BoEventTypes.et_PRINT)
-        {
-            return Pair(before =>
-            {
-                var e = new PrintEventInfo { FormUID = FormUID, EventType = EventType, BeforeAction = before };
-                return Fire(PrintEvent, h => { bool b; h(ref e, out b); return b; });
-            });
-        }
-
-        public bool RaiseReportDataEvent(string FormUID, BoEventTypes EventType = BoEventTypes.et_PRINT_DATA)
-        {
-            return Pair(before =>
-            {
-                var e = new ReportDataInfo { FormUID = FormUID, EventType = EventType, BeforeAction = before };
-                return Fire(ReportDataEvent, h => { bool b; h(ref e, out b); return b; });
-            });
-        }
-
-        public bool RaiseProgressBarEvent(BoEventTypes EventType = BoEventTypes.et_PROGRESS_BAR)
-        {
-            return Pair(before =>
-            {
-                var e = new SAPbouiCOM.ProgressBarEvent { EventType = EventType, BeforeAction = before };
-                return Fire(ProgressBarEvent, h => { bool b; h(ref e, out b); return b; });
-            });
-        }
-
-        public bool RaiseWidgetEvent(string WidgetUID, string WidgetType, BoEventTypes EventType = BoEventTypes.et_WIDGET)
-        {
-            return Pair(before =>
-            {
-                var e = new WidgetData { WidgetUID = WidgetUID, WidgetType = WidgetType, EventType = EventType, BeforeAction = before };
-                return Fire(WidgetEvent, h => { bool b; h(ref e, out b); return b; });
-            });
         }
 
         public void RaiseAppEvent(BoAppEventTypes EventType)
@@ -288,14 +238,12 @@ namespace SAPbouiCOM
 
     public class StatusBar
     {
-        /// <summary>Stand-in hook: the last text shown in the status bar and its type.</summary>
+        /// <summary>Stand-in hook: the last text shown in the status bar.</summary>
         public string LastText { get; private set; }
-        public BoStatusBarMessageType LastType { get; private set; }
 
         public void SetText(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Short, BoStatusBarMessageType Type = BoStatusBarMessageType.smt_Error)
         {
             LastText = Text;
-            LastType = Type;
             Application.Instance.RaiseStatusBar(Text, Type);
         }
     }

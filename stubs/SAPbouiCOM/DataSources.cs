@@ -68,7 +68,7 @@ namespace SAPbouiCOM
 
         public UserDataSource Add(string UID, BoDataType DataType, int Length = 0)
         {
-            return AddNew(UID, new UserDataSource { UID = UID, DataType = DataType, Length = Length });
+            return AddNew(UID, new UserDataSource { UID = UID, DataType = DataType });
         }
 
         internal override string NameOf(UserDataSource entry) => entry.UID;
@@ -78,7 +78,6 @@ namespace SAPbouiCOM
     {
         public string UID { get; internal set; }
         public BoDataType DataType { get; internal set; }
-        public int Length { get; internal set; }
         public string ValueEx { get; set; } = "";
     }
 
@@ -103,7 +102,6 @@ namespace SAPbouiCOM
 
         public string TableName { get; internal set; }
         public int Offset { get; set; }
-        public int Size => _records.Count;
 
         public string GetValue(object Index, int RecordNumber)
         {
@@ -116,19 +114,6 @@ namespace SAPbouiCOM
             while (_records.Count <= RecordNumber)
                 _records.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
             _records[RecordNumber][Convert.ToString(Index)] = NewVal ?? "";
-        }
-
-        public void Clear()
-        {
-            _records.Clear();
-            Offset = 0;
-        }
-
-        public void InsertRecord(int RecordNumber)
-        {
-            while (_records.Count < RecordNumber)
-                _records.Add(new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
-            _records.Insert(RecordNumber, new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
         }
 
         internal string GetCurrent(string field) => GetValue(field, Offset);
@@ -172,11 +157,8 @@ namespace SAPbouiCOM
 
         public object GetValue(object Column, int rowIndex)
         {
-            var column = Columns.Item(Column);
             object value;
-            if (Row(rowIndex).TryGetValue(column.Name, out value))
-                return value;
-            return column.Type == BoFieldsType.ft_Integer ? 0 : column.Type == BoFieldsType.ft_Float ? 0d : (object)"";
+            return Row(rowIndex).TryGetValue(Columns.Item(Column).Name, out value) ? value : "";
         }
 
         private Dictionary<string, object> Row(int rowIndex)
@@ -195,7 +177,7 @@ namespace SAPbouiCOM
 
         public DataColumn Add(string UID, BoFieldsType ColFieldType, int MaxLength = 0)
         {
-            return AddNew(UID, new DataColumn { Name = UID, Type = ColFieldType, MaxLength = MaxLength });
+            return AddNew(UID, new DataColumn { Name = UID });
         }
 
         internal override string NameOf(DataColumn entry) => entry.Name;
@@ -204,8 +186,6 @@ namespace SAPbouiCOM
     public class DataColumn
     {
         public string Name { get; internal set; }
-        public BoFieldsType Type { get; internal set; }
-        public int MaxLength { get; internal set; }
     }
 
     public class DataRows
@@ -228,6 +208,5 @@ namespace SAPbouiCOM
 
     public class ChooseFromListCollection
     {
-        public int Count => 0;
     }
 }

@@ -14,26 +14,18 @@ namespace SAPbouiCOM
 
     public class ItemEvent
     {
-        public string FormUID { get; internal set; }
         public string FormTypeEx { get; internal set; }
-        public int FormTypeCount { get; internal set; }
         public string ItemUID { get; internal set; } = "";
-        public string ColUID { get; internal set; } = "";
         public int Row { get; internal set; } = -1;
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
-        public bool ActionSuccess { get; internal set; }
-        public bool InnerEvent { get; internal set; }
         public int FormMode { get; internal set; }
-        public int CharPressed { get; internal set; }
-        public BoModifiersEnum Modifiers { get; internal set; }
     }
 
     public class MenuEvent
     {
         public string MenuUID { get; internal set; }
         public bool BeforeAction { get; internal set; }
-        public bool InnerEvent { get; internal set; }
     }
 
     public class BusinessObjectInfo
@@ -42,47 +34,32 @@ namespace SAPbouiCOM
         public string FormTypeEx { get; internal set; }
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
-        public bool ActionSuccess { get; internal set; }
         public string ObjectKey { get; internal set; }
-        public string Type { get; internal set; }
     }
 
     public class ContextMenuInfo
     {
-        public string FormUID { get; internal set; }
-        public string ItemUID { get; internal set; }
-        public string ColUID { get; internal set; }
-        public int Row { get; internal set; }
-        public BoEventTypes EventType { get; internal set; }
-        public bool BeforeAction { get; internal set; }
-        public bool ActionSuccess { get; internal set; }
+        public string FormUID { get; }
+        public string ItemUID { get; }
+        public BoEventTypes EventType { get; }
     }
 
     public class PrintEventInfo
     {
-        public string FormUID { get; internal set; }
-        public BoEventTypes EventType { get; internal set; }
-        public bool BeforeAction { get; internal set; }
+        public string FormUID { get; }
     }
 
     public class ReportDataInfo
     {
-        public string FormUID { get; internal set; }
-        public BoEventTypes EventType { get; internal set; }
-        public bool BeforeAction { get; internal set; }
+        public string FormUID { get; }
     }
 
     public class ProgressBarEvent
     {
-        public BoEventTypes EventType { get; internal set; }
-        public bool BeforeAction { get; internal set; }
     }
 
     public class WidgetData
     {
-        public string WidgetUID { get; internal set; }
-        public string WidgetType { get; internal set; }
-        public BoEventTypes EventType { get; internal set; }
-        public bool BeforeAction { get; internal set; }
+        public string WidgetUID { get; }
     }
 }

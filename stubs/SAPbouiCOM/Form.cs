@@ -1,6 +1,5 @@
 // Stand-in for the SAP Business One client's UI API (SAPbouiCOM): one open form of the client.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace SAPbouiCOM
 {
@@ -12,9 +11,8 @@ namespace SAPbouiCOM
     {
         private const int FrameWidth = 16;
         private readonly Application _app;
-        private readonly Dictionary<string, bool> _menus = new Dictionary<string, bool>();
         private string _title = "", _activeItem = "", _defButton = "";
-        private int _left, _top, _width = 300, _height = 300, _supportedModes = -1, _paneLevel, _freeze;
+        private int _left, _top, _width = 300, _height = 300, _supportedModes = -1, _paneLevel;
         private bool _visible, _autoManaged, _closing;
         private BoFormMode _mode = BoFormMode.fm_OK_MODE;
         private BoFormStateEnum _state = BoFormStateEnum.fs_Restore;
@@ -45,7 +43,6 @@ namespace SAPbouiCOM
         internal bool IsSystemForm { get; }
         internal bool IsClosed { get; set; }
         internal bool IsShown => _visible;
-        internal Application App => _app;
 
         private int FrameHeight => _borderStyle == BoFormBorderStyle.fbs_FixedNoTitle ? 16 : 38;
 
@@ -130,8 +127,6 @@ namespace SAPbouiCOM
                         return (int)BoAutoFormMode.afm_Add;
                     case BoFormMode.fm_FIND_MODE:
                         return (int)BoAutoFormMode.afm_Find;
-                    case BoFormMode.fm_VIEW_MODE:
-                        return (int)BoAutoFormMode.afm_View;
                     default:
                         return 0;
                 }
@@ -188,19 +183,16 @@ namespace SAPbouiCOM
         public void Freeze(bool newVal)
         {
             Check();
-            _freeze += newVal ? 1 : -1;
         }
 
         public void ResetMenuStatus()
         {
             Check();
-            _menus.Clear();
         }
 
         public void EnableMenu(string MenuUID, bool EnableFlag)
         {
             Check();
-            _menus[MenuUID] = EnableFlag;
         }
 
         public string GetAsXML()
@@ -216,27 +208,26 @@ namespace SAPbouiCOM
         }
 
         /// <summary>
-        /// A click on an item (or a matrix cell): et_CLICK / et_DOUBLE_CLICK / et_MATRIX_LINK_PRESSED, then et_ITEM_PRESSED,
+        /// A click on an item (or a matrix cell): et_CLICK / et_DOUBLE_CLICK, then et_ITEM_PRESSED,
         /// then the client's own action: button "1" turns ADD/UPDATE mode into OK mode and closes the form in OK mode,
         /// button "2" closes it, a linked button opens its object. A handler that cancels the before event stops it.
         /// </summary>
-        internal void UserClicks(Item item, BoCellClickType clickType, string colUid, int row)
+        internal void UserClicks(Item item, BoCellClickType clickType, int row)
         {
             Check();
             var uid = item.UniqueID;
-            var type = clickType == BoCellClickType.ct_Double ? BoEventTypes.et_DOUBLE_CLICK
-                : clickType == BoCellClickType.ct_Linked ? BoEventTypes.et_MATRIX_LINK_PRESSED : BoEventTypes.et_CLICK;
-            if (!RaiseItem(type, true, uid, colUid, row))
+            var type = clickType == BoCellClickType.ct_Double ? BoEventTypes.et_DOUBLE_CLICK : BoEventTypes.et_CLICK;
+            if (!RaiseItem(type, true, uid, row))
                 return;
             if (row > 0)
                 (item.Specific as Matrix)?.SelectRow(row, true, false);
             if (item.Specific is EditText || item.Specific is ComboBox)
                 _activeItem = uid;
-            RaiseItem(type, false, uid, colUid, row);
+            RaiseItem(type, false, uid, row);
             if (type != BoEventTypes.et_CLICK || IsClosed || item.Specific is EditText || item.Specific is ComboBox || item.Specific is StaticText)
                 return;
             var mode = _mode;
-            if (!RaiseItem(BoEventTypes.et_ITEM_PRESSED, true, uid, colUid, row, mode) || IsClosed)
+            if (!RaiseItem(BoEventTypes.et_ITEM_PRESSED, true, uid, row, mode) || IsClosed)
                 return;
             var button = item.Type == BoFormItemTypes.it_BUTTON;
             if (button && uid == "1" && (mode == BoFormMode.fm_ADD_MODE || mode == BoFormMode.fm_UPDATE_MODE))
@@ -244,7 +235,7 @@ namespace SAPbouiCOM
             var link = item.Specific as LinkedButton;
             if (link != null)
                 _app.OpenedLinks.Add(new KeyValuePair<BoLinkedObject, string>(link.LinkedObject, (_items.Find(item.LinkTo)?.Specific as EditText)?.Value ?? ""));
-            RaiseItem(BoEventTypes.et_ITEM_PRESSED, false, uid, colUid, row, mode);
+            RaiseItem(BoEventTypes.et_ITEM_PRESSED, false, uid, row, mode);
             if (button && !IsClosed && (uid == "2" || uid == "1" && mode == BoFormMode.fm_OK_MODE))
                 Close();
         }
@@ -255,12 +246,11 @@ namespace SAPbouiCOM
             RaiseItem(type, false);
         }
 
-        internal bool RaiseItem(BoEventTypes type, bool before, string itemUid = "", string colUid = "", int row = -1, BoFormMode? mode = null)
+        internal bool RaiseItem(BoEventTypes type, bool before, string itemUid = "", int row = -1, BoFormMode? mode = null)
         {
             var e = new ItemEvent
             {
-                FormUID = Uid, FormTypeEx = Type, FormTypeCount = Count, ItemUID = itemUid ?? "", ColUID = colUid ?? "", Row = row,
-                EventType = type, BeforeAction = before, ActionSuccess = !before, FormMode = (int)(mode ?? _mode)
+                FormTypeEx = Type, ItemUID = itemUid ?? "", Row = row, EventType = type, BeforeAction = before, FormMode = (int)(mode ?? _mode)
             };
             return _app.RaiseItem(Uid, e);
         }

@@ -28,13 +28,13 @@ namespace SAPbouiCOM
                 Add(db, "datasource", "tablename", x.TableName);
             var uds = Add(Add(sources, "userdatasources"), "action", "type", "add");
             foreach (var x in f.DataSources.UserDataSources.List)
-                Add(uds, "datasource", "uid", x.UID, "type", (int)x.DataType, "size", x.Length);
+                Add(uds, "datasource", "uid", x.UID, "type", (int)x.DataType);
             var tables = Add(sources, "DataTables");
             foreach (var x in f.DataSources.DataTables.List)
             {
                 var table = Add(tables, "DataTable", "Uid", x.UniqueID);
                 foreach (var c in x.Columns.List)
-                    Add(table, "Column", "Uid", c.Name, "Type", (int)c.Type, "MaxLength", c.MaxLength);
+                    Add(table, "Column", "Uid", c.Name);
             }
             var items = Add(Add(form, "items"), "action", "type", "add");
             foreach (var x in f.Items.All)
@@ -103,12 +103,12 @@ namespace SAPbouiCOM
                     if (sources.DBDataSources.Find(x.GetAttribute("tablename")) == null)
                         sources.DBDataSources.Add(x.GetAttribute("tablename"));
                 foreach (XmlElement x in fe.SelectNodes(".//userdatasources//datasource"))
-                    sources.UserDataSources.Add(x.GetAttribute("uid"), (BoDataType)Int(x, "type", 0), Int(x, "size", 0));
+                    sources.UserDataSources.Add(x.GetAttribute("uid"), (BoDataType)Int(x, "type", 0));
                 foreach (XmlElement x in fe.SelectNodes(".//DataTables/DataTable"))
                 {
                     var table = sources.DataTables.Add(x.GetAttribute("Uid"));
                     foreach (XmlElement c in x.SelectNodes("Column"))
-                        table.Columns.Add(c.GetAttribute("Uid"), (BoFieldsType)Int(c, "Type", 0), Int(c, "MaxLength", 0));
+                        table.Columns.Add(c.GetAttribute("Uid"), 0);
                 }
                 foreach (XmlElement x in fe.SelectNodes(".//items//item"))
                     LoadItem(f, x);

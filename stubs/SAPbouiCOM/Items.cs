@@ -108,7 +108,7 @@ namespace SAPbouiCOM
         /// <summary>The user clicks the item (see the client's default actions of buttons "1" and "2").</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
-            _form.UserClicks(this, ClickType, "", -1);
+            _form.UserClicks(this, ClickType, -1);
         }
 
         public void Update()
@@ -123,7 +123,7 @@ namespace SAPbouiCOM
 
         internal void ApplyMode(int modeFlag)
         {
-            foreach (var x in _autoManaged.Where(x => (x.Item2 & modeFlag) != 0 && x.Item3 != BoModeVisualBehavior.mvb_Default))
+            foreach (var x in _autoManaged.Where(x => (x.Item2 & modeFlag) != 0))
             {
                 if (x.Item1 == BoAutoManagedAttr.ama_Editable)
                     Enabled = x.Item3 == BoModeVisualBehavior.mvb_True;
@@ -234,41 +234,24 @@ namespace SAPbouiCOM
 
     public class ValidValues
     {
-        private readonly List<ValidValue> _values = new List<ValidValue>();
+        private readonly List<string> _values = new List<string>();
 
         public int Count => _values.Count;
 
-        public ValidValue Add(string Value, string Description)
+        public void Add(string Value, string Description)
         {
-            if (_values.Any(x => x.Value == Value))
+            if (_values.Contains(Value))
                 throw Application.Error("Valid value - Value already exists  [66000-13]");
-            var value = new ValidValue { Value = Value, Description = Description };
-            _values.Add(value);
-            return value;
-        }
-
-        public ValidValue Item(object Index)
-        {
-            var value = Index is int ? _values.ElementAtOrDefault((int)Index) : _values.FirstOrDefault(x => x.Value == Index as string);
-            if (value == null)
-                throw Application.Error("Valid value - Not found");
-            return value;
+            _values.Add(Value);
         }
 
         public void Remove(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index)
         {
-            var value = SearchKey == BoSearchKey.psk_Index ? Item(Convert.ToInt32(Index))
-                : _values.FirstOrDefault(x => (SearchKey == BoSearchKey.psk_ByValue ? x.Value : x.Description) == Convert.ToString(Index));
-            if (value == null)
+            var index = Convert.ToInt32(Index);
+            if (index < 0 || index >= _values.Count)
                 throw Application.Error("Valid value - Not found");
-            _values.Remove(value);
+            _values.RemoveAt(index);
         }
-    }
-
-    public class ValidValue
-    {
-        public string Value { get; internal set; }
-        public string Description { get; internal set; }
     }
 
     public class LinkedButton
@@ -283,7 +266,7 @@ namespace SAPbouiCOM
 
     public class Grid
     {
-        public Grid()
+        internal Grid()
         {
             Columns = new GridColumns(this);
         }
@@ -310,8 +293,6 @@ namespace SAPbouiCOM
             _grid = grid;
         }
 
-        public int Count => _grid.DataTable == null ? 0 : _grid.DataTable.Columns.Count;
-
         public GridColumn Item(object Index)
         {
             if (_grid.DataTable == null)
@@ -328,11 +309,9 @@ namespace SAPbouiCOM
     {
         internal GridColumn(string uid)
         {
-            UniqueID = uid;
             TitleObject = new TitleObject { Caption = uid };
         }
 
-        public string UniqueID { get; }
         public TitleObject TitleObject { get; }
     }
 
@@ -360,12 +339,10 @@ namespace SAPbouiCOM
     /// <summary>A matrix with 1-based rows; every cell holds an edit text.</summary>
     public class Matrix
     {
-        private readonly Item _item;
         private readonly List<int> _selected = new List<int>();
 
         internal Matrix(Item item)
         {
-            _item = item;
             Columns = new Columns(item);
         }
 
@@ -376,22 +353,6 @@ namespace SAPbouiCOM
         {
             for (var i = 0; i < RowCount; i++)
                 Columns.AddRow(++this.RowCount);
-        }
-
-        /// <summary>Fills the rows from the DB data sources that the columns are bound to (one row per record).</summary>
-        public void LoadFromDataSource()
-        {
-            var sources = _item.Form.DataSources.DBDataSources;
-            var bound = Columns.List.Where(x => x.DataBind.DataBound && x.DataBind.TableName != "").ToList();
-            var size = bound.Select(x => sources.Item(x.DataBind.TableName).Size).DefaultIfEmpty(RowCount).Max();
-            _selected.Clear();
-            RowCount = 0;
-            foreach (var column in Columns.List)
-                column.Cells.Clear();
-            AddRow(size);
-            foreach (var column in bound)
-                for (var row = 1; row <= size; row++)
-                    ((EditText)column.Cells.Item(row).Specific).Value = sources.Item(column.DataBind.TableName).GetValue(column.DataBind.Alias, row - 1);
         }
 
         public void SelectRow(int Row, bool Select, bool MultiSelect)
@@ -405,18 +366,10 @@ namespace SAPbouiCOM
                 _selected.Add(Row);
         }
 
-        public bool IsRowSelected(int Row)
-        {
-            return _selected.Contains(Row);
-        }
-
         /// <summary>The next selected row after FirstRow, or -1.</summary>
         public int GetNextSelectedRow(int FirstRow = 0, BoOrderType OrderType = BoOrderType.ot_RowOrder)
         {
-            if (OrderType == BoOrderType.ot_RowOrder)
-                return _selected.Where(x => x > FirstRow).DefaultIfEmpty(-1).Min();
-            var at = FirstRow == 0 ? 0 : _selected.IndexOf(FirstRow) + 1;
-            return at == 0 && FirstRow != 0 ? -1 : _selected.Skip(at).DefaultIfEmpty(-1).First();
+            return _selected.Where(x => x > FirstRow).DefaultIfEmpty(-1).Min();
         }
     }
 
@@ -429,10 +382,6 @@ namespace SAPbouiCOM
         {
             _item = item;
         }
-
-        internal List<Column> List => _columns;
-
-        public int Count => _columns.Count;
 
         public Column Add(string UniqueID, BoFormItemTypes Type)
         {
@@ -463,30 +412,22 @@ namespace SAPbouiCOM
         internal Column(Item item, string uid)
         {
             UniqueID = uid;
-            TitleObject = new TitleObject { Caption = uid };
-            Cells = new Cells(item, uid);
-            DataBind = new DataBind(item.Form);
+            Cells = new Cells(item);
         }
 
-        public DataBind DataBind { get; }
         public string UniqueID { get; }
-        public TitleObject TitleObject { get; }
         public Cells Cells { get; }
     }
 
     public class Cells
     {
         private readonly Item _item;
-        private readonly string _column;
         private readonly List<Cell> _cells = new List<Cell>();
 
-        internal Cells(Item item, string column)
+        internal Cells(Item item)
         {
             _item = item;
-            _column = column;
         }
-
-        public int Count => _cells.Count;
 
         /// <summary>The cell of a 1-based row.</summary>
         public Cell Item(object Index)
@@ -499,25 +440,18 @@ namespace SAPbouiCOM
 
         internal void Add(int row)
         {
-            _cells.Add(new Cell(_item, _column, row));
-        }
-
-        internal void Clear()
-        {
-            _cells.Clear();
+            _cells.Add(new Cell(_item, row));
         }
     }
 
     public class Cell
     {
         private readonly Item _item;
-        private readonly string _column;
         private readonly int _row;
 
-        internal Cell(Item item, string column, int row)
+        internal Cell(Item item, int row)
         {
             _item = item;
-            _column = column;
             _row = row;
             Specific = new EditText(null);
         }
@@ -527,7 +461,7 @@ namespace SAPbouiCOM
         /// <summary>The user clicks the cell (a regular click selects its row; ct_Double raises et_DOUBLE_CLICK).</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
-            _item.Form.UserClicks(_item, ClickType, _column, _row);
+            _item.Form.UserClicks(_item, ClickType, _row);
         }
     }
 }

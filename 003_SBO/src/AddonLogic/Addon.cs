@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using SAPbouiCOM;
 using SBO.AddonLogic.Control;
@@ -227,23 +226,17 @@ namespace SBO.AddonLogic
         private static void RegisterPermission(PermissionEntry entry, string parentId)
         {
             var id = new B1RecordsetCommandParameter("id", entry.Id);
-            if (Sql("SELECT COUNT(*) AS N FROM OUPT WHERE PermId = @id", id).GetValueAsInteger("N") == 0)
+            if (B1RecordsetCommand.Query(QueryParsingOptions.Default, "SELECT COUNT(*) AS N FROM OUPT WHERE PermId = @id", id).GetValueAsInteger("N") == 0)
             {
-                Sql("INSERT INTO OUPT (PermId, Name, ParentID) VALUES (@id, @name, @parent)", id,
+                B1RecordsetCommand.Query(QueryParsingOptions.Default, "INSERT INTO OUPT (PermId, Name, ParentID) VALUES (@id, @name, @parent)", id,
                     new B1RecordsetCommandParameter("name", entry.Name), new B1RecordsetCommandParameter("parent", parentId));
                 foreach (var formType in entry.FormTypes ?? new List<string>())
-                    Sql("INSERT INTO UPT1 (PermId, FormId) VALUES (@id, @form)", id, new B1RecordsetCommandParameter("form", formType));
-                Sql("INSERT INTO USR3 (UserLink, PermId, Permission) SELECT INTERNAL_K, @id, @access FROM OUSR", id,
+                    B1RecordsetCommand.Query(QueryParsingOptions.Default, "INSERT INTO UPT1 (PermId, FormId) VALUES (@id, @form)", id, new B1RecordsetCommandParameter("form", formType));
+                B1RecordsetCommand.Query(QueryParsingOptions.Default, "INSERT INTO USR3 (UserLink, PermId, Permission) SELECT INTERNAL_K, @id, @access FROM OUSR", id,
                     new B1RecordsetCommandParameter("access", entry.DefaultFullAccess ? "F" : "N"));
             }
             foreach (var child in entry.Children ?? new PermissionEntry[0])
                 RegisterPermission(child, entry.Id);
-        }
-
-        private static B1Recordset Sql(string sql, params B1RecordsetCommandParameter[] parameters)
-        {
-            var command = new B1RecordsetCommand(new StringBuilder(sql)) { Parameters = parameters.ToList() };
-            return new B1Recordset(command.GetSqlToExecute());
         }
 
         private static void Shutdown(bool fullShutdown)

@@ -38,9 +38,14 @@ namespace SBO.AddonLogic
         /// </summary>
         public string GetUserCachedDataFolder()
         {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Elderix\\" + ProductIdentifier + "\\CachedData";
+            var folder = GetUserFolder(ProductIdentifier) + "\\CachedData";
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        internal static string GetUserFolder(string productIdentifier)
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Elderix\\" + productIdentifier;
         }
 
         public string GetAddonResourceFolder()

@@ -50,12 +50,7 @@ namespace SBO.AddonLogic
             Guard(() => ModuleFormAdapterExFormController.EventItemForSboFunctions(e, SboAssembly));
             Guard(() => HostedB1FormAdapterController.EventItem(e));
             Guard(() => ReloadDeadForm(e, form));
-            EachSboForm(x =>
-            {
-                x.CurrentForm = form;
-                x.EventItem(e, form);
-            });
-            Each(x => x.EventItem(e, form), x => IsCovered(x, info.EventType, info.FormTypeEx, info.ItemUID));
+            Route(form, x => x.EventItem(e, form), x => x.EventItem(e, form), x => IsCovered(x, info.EventType, info.FormTypeEx, info.ItemUID));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -66,12 +61,7 @@ namespace SBO.AddonLogic
             Guard(() => form = B1Form.ActiveForm);
             if (form != null)
                 Guard(() => ModuleFormAdapterExFormController.EventMenuForSboFunctions(e, form, SboAssembly));
-            EachSboForm(x =>
-            {
-                x.CurrentForm = form;
-                x.EventMenu(e, form);
-            });
-            Each(x => x.EventMenu(e, form));
+            Route(form, x => x.EventMenu(e, form), x => x.EventMenu(e, form));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -81,12 +71,7 @@ namespace SBO.AddonLogic
             var form = new B1Form(businessObjectInfo.FormUID);
             var info = businessObjectInfo;
             Guard(() => ModuleFormAdapterExFormController.EventFormDataForSboFunctions(e, SboAssembly));
-            EachSboForm(x =>
-            {
-                x.CurrentForm = form;
-                x.EventFormData(e, form);
-            });
-            Each(x => x.EventFormData(e, form), x => IsCovered(x, info.EventType, info.FormTypeEx, null));
+            Route(form, x => x.EventFormData(e, form), x => x.EventFormData(e, form), x => IsCovered(x, info.EventType, info.FormTypeEx, null));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -107,12 +92,7 @@ namespace SBO.AddonLogic
         {
             var e = new B1PrintEvent(eventInfo);
             var form = new B1Form(eventInfo.FormUID);
-            EachSboForm(x =>
-            {
-                x.CurrentForm = form;
-                x.EventPrint(e, form);
-            });
-            Each(x => x.EventPrint(e, form));
+            Route(form, x => x.EventPrint(e, form), x => x.EventPrint(e, form));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -120,12 +100,7 @@ namespace SBO.AddonLogic
         {
             var e = new B1ReportDataEvent(eventInfo);
             var form = new B1Form(eventInfo.FormUID);
-            EachSboForm(x =>
-            {
-                x.CurrentForm = form;
-                x.EventReportData(e, form);
-            });
-            Each(x => x.EventReportData(e, form));
+            Route(form, x => x.EventReportData(e, form), x => x.EventReportData(e, form));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -142,12 +117,7 @@ namespace SBO.AddonLogic
             var e = new B1WidgetEvent(pWidgetData);
             if (e.B1Form != null)
                 Guard(() => ModuleFormAdapterExFormController.EventWidgetForSboFunctions(e, SboAssembly));
-            EachSboForm(x =>
-            {
-                x.CurrentForm = e.B1Form;
-                x.EventWidget(e);
-            });
-            Each(x => x.EventWidget(e));
+            Route(e.B1Form, x => x.EventWidget(e), x => x.EventWidget(e));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -196,6 +166,19 @@ namespace SBO.AddonLogic
         {
             AddonEventFilter filter;
             return ModuleFilters.TryGetValue(module, out filter) && filter.Covers(eventType, formType, itemUid);
+        }
+
+        /// <summary>
+        /// Gives the event to SBO's own module forms (CurrentForm set to the event's form first), then to the modules.
+        /// </summary>
+        private static void Route(B1Form form, Action<ModuleFormAdapter> onForm, Action<ModuleAdapter> onModule, Func<ModuleAdapter, bool> covers = null)
+        {
+            EachSboForm(x =>
+            {
+                x.CurrentForm = form;
+                onForm(x);
+            });
+            Each(onModule, covers);
         }
 
         private static void EachSboForm(Action<ModuleFormAdapter> action)

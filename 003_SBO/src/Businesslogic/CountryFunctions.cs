@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Text;
 using SBO.DI;
 
 namespace SBO.Businesslogic
@@ -35,11 +33,8 @@ namespace SBO.Businesslogic
                 return string.Empty;
             }
 
-            var command = new B1RecordsetCommand(new StringBuilder(sql))
-            {
-                Parameters = new List<B1RecordsetCommandParameter> { new B1RecordsetCommandParameter("value", value) }
-            };
-            return B1Recordset.GetStringValueFromSQL(command.GetSqlToExecute().ToString());
+            var recordset = B1RecordsetCommand.Query(QueryParsingOptions.Default, sql, new B1RecordsetCommandParameter("value", value));
+            return recordset.EoF ? string.Empty : recordset[0].Value.ToString();
         }
     }
 }

@@ -64,6 +64,14 @@ namespace SBO.DI
         }
 
         /// <summary>
+        /// Runs the SQL with the parameters put in.
+        /// </summary>
+        internal static B1Recordset Query(QueryParsingOptions options, string sql, params B1RecordsetCommandParameter[] parameters)
+        {
+            return B1Recordset.DoQuery(new B1RecordsetCommand(new StringBuilder(sql)) { Parameters = parameters.ToList() }.GetSqlToExecute(), options);
+        }
+
+        /// <summary>
         /// Index of the character that closes the quoted text starting at start ('..', "..", [..]);
         /// a doubled closing character belongs to the text. Unclosed text runs to the end.
         /// </summary>

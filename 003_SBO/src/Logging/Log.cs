@@ -25,7 +25,7 @@ namespace SBO.Logging
                 lock (Sync)
                 {
                     var productIdentifier = Try(() => Addon.AddonData.ProductIdentifier, "SBO");
-                    var folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Elderix\\" + productIdentifier + "\\Eventlogs";
+                    var folder = AddonData.GetUserFolder(productIdentifier) + "\\Eventlogs";
                     var file = folder + "\\Eventlog.xml";
                     Directory.CreateDirectory(folder);
 

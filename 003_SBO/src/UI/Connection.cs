@@ -7,16 +7,11 @@ namespace SBO.UI
     /// </summary>
     public static class Connection
     {
-        /// <summary>
-        /// Gets the connected UI application.
-        /// </summary>
         public static SAPbouiCOM.Application SboApplication { get; private set; }
 
         /// <summary>
         /// Connects to the client with the connection string it passed to the add-on and stores the application.
         /// </summary>
-        /// <param name="connectionString">The connection string from the command line of the add-on.</param>
-        /// <returns>The connected application.</returns>
         public static SAPbouiCOM.Application Connect(string connectionString)
         {
             SboGuiApi guiApi = new SboGuiApi();

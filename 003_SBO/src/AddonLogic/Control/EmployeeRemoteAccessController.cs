@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using SBO.AddonLogic.LRF;
 using SBO.AddonLogic.Model;
 using SBO.DI;
@@ -23,8 +22,9 @@ namespace SBO.AddonLogic.Control
         /// </summary>
         public static EmployeeRemoteAccess GetEmployeeData(int employeeId)
         {
-            var recordset = Execute("SELECT COALESCE(\"U_BOY_RA_USER\", '') AS \"RaUser\", COALESCE(\"U_BOY_RA_PASS\", '') AS \"RaPass\", " +
-                "COALESCE(\"U_BOY_RA_ROLE\", 0) AS \"RaRole\" FROM \"OHEM\" WHERE \"empID\" = @EmployeeId", employeeId, null);
+            var recordset = B1RecordsetCommand.Query(QueryParsingOptions.NoParsing, "SELECT COALESCE(\"U_BOY_RA_USER\", '') AS \"RaUser\", COALESCE(\"U_BOY_RA_PASS\", '') AS \"RaPass\", " +
+                "COALESCE(\"U_BOY_RA_ROLE\", 0) AS \"RaRole\" FROM \"OHEM\" WHERE \"empID\" = @EmployeeId",
+                new B1RecordsetCommandParameter("EmployeeId", employeeId));
             if (recordset.EoF)
                 return new EmployeeRemoteAccess(string.Empty, string.Empty, default(EmployeeRemoterAccessRole));
 
@@ -44,8 +44,10 @@ namespace SBO.AddonLogic.Control
                 throw new ArgumentException(SboTranslation.PasswordCantBeEmpty);
 
             var keepPassword = data.Pass == UnchangedPassword;
-            Execute("UPDATE \"OHEM\" SET \"U_BOY_RA_USER\" = @User, \"U_BOY_RA_ROLE\" = @Role" +
-                (keepPassword ? "" : ", \"U_BOY_RA_PASS\" = @Pass") + " WHERE \"empID\" = @EmployeeId", employeeId, data);
+            B1RecordsetCommand.Query(QueryParsingOptions.NoParsing, "UPDATE \"OHEM\" SET \"U_BOY_RA_USER\" = @User, \"U_BOY_RA_ROLE\" = @Role" +
+                (keepPassword ? "" : ", \"U_BOY_RA_PASS\" = @Pass") + " WHERE \"empID\" = @EmployeeId",
+                new B1RecordsetCommandParameter("EmployeeId", employeeId), new B1RecordsetCommandParameter("User", data.User),
+                new B1RecordsetCommandParameter("Pass", data.Pass), new B1RecordsetCommandParameter("Role", data.Role));
         }
 
         /// <summary>
@@ -57,20 +59,6 @@ namespace SBO.AddonLogic.Control
             foreach (EmployeeRemoterAccessRole role in Enum.GetValues(typeof(EmployeeRemoterAccessRole)))
                 roles[((int) role).ToString()] = role.ToString();
             return roles;
-        }
-
-        private static B1Recordset Execute(string sql, int employeeId, EmployeeRemoteAccess data)
-        {
-            var command = new B1RecordsetCommand(new StringBuilder(sql));
-            command.Parameters.Add(new B1RecordsetCommandParameter("EmployeeId", employeeId));
-            if (data != null)
-            {
-                command.Parameters.Add(new B1RecordsetCommandParameter("User", data.User));
-                command.Parameters.Add(new B1RecordsetCommandParameter("Pass", data.Pass));
-                command.Parameters.Add(new B1RecordsetCommandParameter("Role", data.Role));
-            }
-
-            return B1Recordset.DoQuery(command.GetSqlToExecute(), QueryParsingOptions.NoParsing);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using SBO.AddonLogic.Model;
 using SBO.DI;
 
@@ -35,15 +34,7 @@ namespace SBO.AddonLogic.Control
                         _cache = Load();
                     }
 
-                    string hana;
-                    if (!_cache.TryGetValue(tsql, out hana))
-                    {
-                        hana = QueryCacheNoneController.GetHanaFromTsql(tsql);
-                        _cache[tsql] = hana;
-                        Insert(tsql, hana);
-                    }
-
-                    return hana;
+                    return QueryCacheNoneController.GetCached(_cache, tsql, Insert);
                 }
                 finally
                 {
@@ -83,20 +74,14 @@ namespace SBO.AddonLogic.Control
             try
             {
                 var code = B1Recordset.GetNextAutoCodeWithLeadingZeroes("[@BOY_SBO_QUERYCACHE]");
-                var command = new B1RecordsetCommand(new StringBuilder(
+                B1RecordsetCommand.Query(QueryParsingOptions.NoParsing,
                     "INSERT INTO \"@BOY_SBO_QUERYCACHE\" (\"Code\", \"Name\", \"U_BOY_TSQL\", \"U_BOY_HANA\", \"U_BOY_VERSION\") " +
-                    "VALUES (@Code, @Name, @Tsql, @Hana, @Version)"))
-                {
-                    Parameters = new List<B1RecordsetCommandParameter>
-                    {
-                        new B1RecordsetCommandParameter("Code", code),
-                        new B1RecordsetCommandParameter("Name", code),
-                        new B1RecordsetCommandParameter("Tsql", tsql),
-                        new B1RecordsetCommandParameter("Hana", hana),
-                        new B1RecordsetCommandParameter("Version", QueryCacheNoneController.TranslatorVersion)
-                    }
-                };
-                B1Recordset.DoQuery(command.GetSqlToExecute(), QueryParsingOptions.NoParsing);
+                    "VALUES (@Code, @Name, @Tsql, @Hana, @Version)",
+                    new B1RecordsetCommandParameter("Code", code),
+                    new B1RecordsetCommandParameter("Name", code),
+                    new B1RecordsetCommandParameter("Tsql", tsql),
+                    new B1RecordsetCommandParameter("Hana", hana),
+                    new B1RecordsetCommandParameter("Version", QueryCacheNoneController.TranslatorVersion));
             }
             catch (Exception ex)
             {

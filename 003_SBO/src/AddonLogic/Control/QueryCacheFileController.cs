@@ -26,15 +26,7 @@ namespace SBO.AddonLogic.Control
                     _cache = Load(cacheFile);
                 }
 
-                string hana;
-                if (!_cache.TryGetValue(tsql, out hana))
-                {
-                    hana = QueryCacheNoneController.GetHanaFromTsql(tsql);
-                    _cache[tsql] = hana;
-                    Save(cacheFile, _cache);
-                }
-
-                return hana;
+                return QueryCacheNoneController.GetCached(_cache, tsql, (t, h) => Save(cacheFile));
             }
         }
 
@@ -66,11 +58,11 @@ namespace SBO.AddonLogic.Control
         /// <summary>
         /// Writes the whole cache; a failure is logged and the translation still used.
         /// </summary>
-        private static void Save(string cacheFile, Dictionary<string, string> cache)
+        private static void Save(string cacheFile)
         {
             try
             {
-                new XDocument(new XElement("QueryCache", cache.Select(q => new XElement("Query",
+                new XDocument(new XElement("QueryCache", _cache.Select(q => new XElement("Query",
                     new XAttribute("Version", QueryCacheNoneController.TranslatorVersion),
                     new XElement("Tsql", q.Key), new XElement("Hana", q.Value))))).Save(cacheFile);
             }

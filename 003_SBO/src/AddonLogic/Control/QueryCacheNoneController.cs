@@ -33,17 +33,12 @@ namespace SBO.AddonLogic.Control
             { "ISNULL", "IFNULL" }, { "LEN", "LENGTH" }, { "GETDATE", "NOW" }, { "DATETIME", "TIMESTAMP" }, { "INT", "INTEGER" }
         };
 
-        public static string GetHanaFromTsql(string tsql)
-        {
-            return Translate(tsql);
-        }
-
         /// <summary>
         /// [x] becomes "x"; unquoted identifiers (tables, columns, aliases) are double-quoted in their
         /// written case, since HANA would upper-case them; keywords, functions, literals (also N'..'),
         /// numbers and "quoted" names stay; a few T-SQL functions and types are renamed.
         /// </summary>
-        private static string Translate(string tsql)
+        public static string GetHanaFromTsql(string tsql)
         {
             var hana = new StringBuilder(tsql.Length + 32);
             int i = 0;
@@ -97,6 +92,22 @@ namespace SBO.AddonLogic.Control
             }
 
             return hana.ToString();
+        }
+
+        /// <summary>
+        /// The cached translation; on a miss a new one is added to the cache and handed to store.
+        /// </summary>
+        internal static string GetCached(Dictionary<string, string> cache, string tsql, Action<string, string> store)
+        {
+            string hana;
+            if (!cache.TryGetValue(tsql, out hana))
+            {
+                hana = GetHanaFromTsql(tsql);
+                cache[tsql] = hana;
+                store(tsql, hana);
+            }
+
+            return hana;
         }
 
         private static string TranslateWord(string word, char before, char after)

@@ -6,7 +6,7 @@ namespace SBO.DI.Metadata
     /// <summary>
     /// Static helpers about user-defined tables (OUTB).
     /// </summary>
-    public abstract class UserDefinedTables
+    public static class UserDefinedTables
     {
         private const int MasterDataType = 1;
         private const int DocumentType = 3;
@@ -32,10 +32,6 @@ namespace SBO.DI.Metadata
             var entry = B1Recordset.ObjectGenerator<TableEntry>.GetRecords(where,
                 new List<B1RecordsetCommandParameter> { new B1RecordsetCommandParameter("table", table) }).FirstOrDefault();
             return entry == null ? (int?)null : entry.ObjectType;
-        }
-
-        protected UserDefinedTables()
-        {
         }
 
         [B1Table("OUTB")]

@@ -12,9 +12,6 @@ namespace SBO.UI.FormItemCollections
             Form = form;
         }
 
-        /// <summary>
-        /// Gets the form of the collection.
-        /// </summary>
         protected B1Form Form { get; private set; }
 
         /// <summary>

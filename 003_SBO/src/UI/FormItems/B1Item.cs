@@ -13,25 +13,14 @@ namespace SBO.UI.FormItems
 
         private const int OffScreenLeft = 10000;
 
-        /// <summary>
-        /// Creates the wrapper.
-        /// </summary>
-        /// <param name="item">The item of the form.</param>
-        /// <param name="form">The form the item is on.</param>
         public B1Item(Item item, B1Form form)
         {
             InnerItem = item;
             Form = form;
         }
 
-        /// <summary>
-        /// Gets the wrapped item.
-        /// </summary>
         public Item InnerItem { get; private set; }
 
-        /// <summary>
-        /// Gets the form the item is on.
-        /// </summary>
         protected B1Form Form { get; private set; }
 
         public string UniqueID { get { return InnerItem.UniqueID; } }

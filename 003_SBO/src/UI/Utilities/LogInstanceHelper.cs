@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Xml.Linq;
 using SAPbouiCOM;
 using SBO.AddonLogic;
@@ -51,7 +50,7 @@ namespace SBO.UI.Utilities
                     continue;
                 }
 
-                var rows = XDocument.Parse(Query(string.Format("SELECT * FROM [{0}] WHERE {1} = @key AND LogInst = @instance", replaces[i].Target, keyColumn),
+                var rows = XDocument.Parse(B1RecordsetCommand.Query(QueryParsingOptions.Default, string.Format("SELECT * FROM [{0}] WHERE {1} = @key AND LogInst = @instance", replaces[i].Target, keyColumn),
                     new B1RecordsetCommandParameter("key", key), new B1RecordsetCommandParameter("instance", instance)).GetAsXml()).Descendants(Di + "Row").ToList();
                 // The recordset XML gives every value as the text a data source takes (dates as yyyyMMdd).
                 for (var row = 0; row < rows.Count; row++)
@@ -76,7 +75,7 @@ namespace SBO.UI.Utilities
 
         private static void AddReplaces(List<LogInstanceTableReplace> replaces, string sql, string logColumn, string udoType)
         {
-            for (var rs = Query(sql, new B1RecordsetCommandParameter("code", udoType)); !rs.EoF; rs.MoveNext())
+            for (var rs = B1RecordsetCommand.Query(QueryParsingOptions.Default, sql, new B1RecordsetCommandParameter("code", udoType)); !rs.EoF; rs.MoveNext())
             {
                 var logTable = rs.GetValueAsString(logColumn);
                 if (logTable != string.Empty)
@@ -90,12 +89,6 @@ namespace SBO.UI.Utilities
         private static string WithPrefix(string table)
         {
             return table.StartsWith("@") ? table : "@" + table;
-        }
-
-        private static B1Recordset Query(string sql, params B1RecordsetCommandParameter[] parameters)
-        {
-            var command = new B1RecordsetCommand(new StringBuilder(sql)) { Parameters = new List<B1RecordsetCommandParameter>(parameters) };
-            return new B1Recordset(command.GetSqlToExecute());
         }
     }
 }
