@@ -66,22 +66,17 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void GetEventlogs_CurrentFirstThenArchivedNewestFirst()
-        {
-            var logs = new EventLogController().GetEventlogs(_addon.FolderPath);
-            Assert.Equal(new[] { "Current", "Eventlog-20240301-090000-000", "Eventlog-20240101-101010-123" }, logs.Select(x => x.Name));
-        }
-
-        [Fact]
-        public void IncludeEntryBasedOnType_LeavesOutUncheckedTypes()
+        public void R3_EventlogsListCurrentFirstThenArchivedNewestFirst_FilterLeavesOutUncheckedTypes()
         {
             var controller = new EventLogController();
-            var events = controller.GetEventlog(controller.GetEventlogs(_addon.FolderPath)[0].Path);
+            var logs = controller.GetEventlogs(_addon.FolderPath);
+            Assert.Equal(new[] { "Current", "Eventlog-20240301-090000-000", "Eventlog-20240101-101010-123" }, logs.Select(x => x.Name));
+            var events = controller.GetEventlog(logs[0].Path);
             Assert.Equal(new[] { "Information", "Error" }, controller.IncludeEntryBasedOnType(events, false, true, true).Select(x => x.Type));
         }
 
         [Fact]
-        public void NumberOfDaysAgo_CountsCalendarDays()
+        public void R4_NumberOfDaysAgo_CountsCalendarDays()
         {
             var controller = new OverviewController();
             Assert.Equal("Yesterday (10:00)", controller.NumberOfDaysAgo(DateTime.Today.AddDays(-1).AddHours(10), "10:00"));
@@ -89,7 +84,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void FileOption_CreatedAndDeletedInItsLocationOnly()
+        public void R5_FileOption_CreatedAndDeletedInItsLocationOnly()
         {
             var option = new FileOptionController(FileType.UseAdoNet, _addon.FolderPath, _install);
             option.CreateFile(FileLocation.AddOnFolder);
@@ -100,7 +95,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void DiApiConnectMethod_CurrentUserNumberWinsOverAllUsers()
+        public void R6_DiApiConnectMethod_CurrentUserNumberWinsOverAllUsers()
         {
             var option = new FileOptionController(FileType.DiApiConnectMethod, _addon.FolderPath, _install);
             option.CreateFile(FileLocation.AddOnFolder, ((int)DiApiConnectionMethod.CompanySetApplication).ToString());
@@ -109,7 +104,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void ResetXml_CurrentUserDeletesCacheAndAllUsersWritesTimestamp()
+        public void R7_ResetXml_CurrentUserDeletesCacheAndAllUsersWritesTimestamp()
         {
             var controller = new OverviewController();
             controller.ResetXml(ResetXmlMode.CurrentUser, _addon);
@@ -127,7 +122,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void MainForm_OpensWithControlsFilled()
+        public void R1_R2_MainForm_OpensWithControlsFilled()
         {
             new FileOptionController(FileType.UseAdoNet, _addon.FolderPath, _install).CreateFile(FileLocation.UserFolder);
             new FileOptionController(FileType.DiApiConnectMethod, _addon.FolderPath, _install).CreateFile(FileLocation.AddOnFolder, "1");

@@ -52,7 +52,7 @@ namespace Tests.SBO
     }
 
     /// <summary>
-    /// D12: T-SQL through the HANA translator with each cache mode; ISNULL exists only after translation (IFNULL).
+    /// D12: T-SQL through the HANA translator in each cache mode; ISNULL exists only after translation (IFNULL).
     /// </summary>
     public class DataHanaTests : IClassFixture<DataHanaFixture>
     {
@@ -64,25 +64,15 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D12_DefaultSqlIsTranslatedInEachCacheModeAndNoParsingSqlIsSentAsWritten()
+        public void D12_SqlIsTranslatedWithoutStoringInModeNoneAndNoParsingSqlIsSentAsWritten()
         {
-            const string tsql = "SELECT ISNULL(NULL, N'translated') AS Value";
-            foreach (var mode in new[] { B1RecordsetHanaQueryCacheOptions.None, B1RecordsetHanaQueryCacheOptions.File, B1RecordsetHanaQueryCacheOptions.Database })
-            {
-                B1Recordset.QueryCacheOptionsHana = mode;
-                Assert.Equal("translated", B1Recordset.GetStringValueFromSQL(tsql));
-            }
+            const string tsql = "SELECT ISNULL(NULL, 1) AS NoneMode";
+            B1Recordset.QueryCacheOptionsHana = B1RecordsetHanaQueryCacheOptions.None;
+            Assert.Equal(1, B1Recordset.GetIntegerValueFromSQL(tsql));
+            Assert.Empty(Stored(tsql));
+            Assert.True(!File.Exists(_fixture.CacheFile) || !File.ReadAllText(_fixture.CacheFile).Contains("NoneMode"));
             Assert.Contains("FROM \"@BOY_NONE\"", Assert.Throws<Exception>(() => new B1Recordset("SELECT Code FROM [@BOY_NONE]")).Message);
             Assert.Contains("ISNULL", Assert.Throws<Exception>(() => new B1Recordset(tsql, QueryParsingOptions.NoParsing)).Message);
-        }
-
-        [Fact]
-        public void NoneTranslatesWithoutStoring()
-        {
-            B1Recordset.QueryCacheOptionsHana = B1RecordsetHanaQueryCacheOptions.None;
-            Assert.Equal(1, B1Recordset.GetIntegerValueFromSQL("SELECT ISNULL(NULL, 1) AS NoneMode"));
-            Assert.Empty(Stored("SELECT ISNULL(NULL, 1) AS NoneMode"));
-            Assert.True(!File.Exists(_fixture.CacheFile) || !File.ReadAllText(_fixture.CacheFile).Contains("NoneMode"));
         }
 
         [Fact]

@@ -85,6 +85,8 @@ namespace Tests.SBO
             Assert.Equal(new object[] { "One", true, new DateTime(2024, 1, 31), 5, 2.5m, 30, BoUDOObjType.boud_Document },
                 new object[] { first.Name, first.Flag, first.Date, first.Number, first.Amount, first.Time.Minutes, first.Kind });
             Assert.Equal(new[] { "l1", "l2" }, first.Lines.OrderBy(x => x.LineId).Select(x => x.Text));
+            Assert.Empty(all[1].Lines);
+            Assert.Equal("la", all[2].Lines.Single().Text);
 
             Assert.Equal("7", B1Recordset.ObjectGenerator<DataHeader>.GetRecords(" WHERE [U_Num] > 5").Single().Code);
             var byName = B1Recordset.ObjectGenerator<DataHeader>.GetRecords(" WHERE [Name] = @name",

@@ -10,8 +10,8 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The rules the data jobs rest on: blanks and conversions, parameter escaping, the mapper's header/line join,
-    /// UDO change detection and the T-SQL to HANA translation.
+    /// The rules the data jobs rest on: blanks and conversions, parameter escaping, UDO change detection and the
+    /// T-SQL to HANA translation.
     /// </summary>
     public class DataRuleTests : IClassFixture<DataFixture>
     {
@@ -60,16 +60,6 @@ namespace Tests.SBO
                 "AND U_Flag = N'Y' AND U_Dt = NULL", command.GetSqlToExecute().ToString());
             Assert.Empty(B1Recordset.ObjectGenerator<DataHeader>.GetRecords(" WHERE [Code] = @code",
                 new List<B1RecordsetCommandParameter> { new B1RecordsetCommandParameter("code", "x' OR '1'='1") }));
-        }
-
-        [Fact]
-        public void LinesJoinTheirHeaderIgnoringCaseAndHeadersWithoutLinesGetAnEmptyList()
-        {
-            var headers = B1Recordset.ObjectGenerator<DataHeader>.GetRecords().ToDictionary(x => x.Code);
-            Assert.Equal("la", headers["a2"].Lines.Single().Text);
-            Assert.Empty(headers["7"].Lines);
-            Assert.Equal(2, headers["1"].Lines.Count);
-            Assert.Equal(3, B1Recordset.ObjectGenerator<DataLine>.GetRecords().Count);
         }
 
         [Fact]

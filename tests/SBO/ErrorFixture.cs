@@ -13,12 +13,14 @@ namespace Tests.SBO
 {
     /// <summary>
     /// Starts the add-on with ErrorModule on the stand-ins: user folder, install folder and company file in a temp folder.
+    /// PATH is an empty folder, so no opener (xdg-open) exists and ExternalLauncher logs "Could not open ..." on every machine;
+    /// for the whole class, as Mono remembers a missing opener for the rest of the process.
     /// </summary>
     public sealed class ErrorFixture : IDisposable
     {
         public const string Id = "BOY_ERRTEST";
         private const string AddonKey = @"SOFTWARE\WOW6432Node\SAP\Addon\" + Id;
-        private static readonly string[] Variables = { "XDG_CONFIG_HOME", "APPDATA", "SBO_DI_DATABASE" };
+        private static readonly string[] Variables = { "XDG_CONFIG_HOME", "APPDATA", "SBO_DI_DATABASE", "PATH" };
         private readonly string[] _saved = Variables.Select(Environment.GetEnvironmentVariable).ToArray();
         private SAPbobsCOM.Company _company;
 
@@ -29,6 +31,7 @@ namespace Tests.SBO
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Root);
             Environment.SetEnvironmentVariable("APPDATA", Root);
             Environment.SetEnvironmentVariable("SBO_DI_DATABASE", Path.Combine(Root, "company.sqlite"));
+            Environment.SetEnvironmentVariable("PATH", Directory.CreateDirectory(Path.Combine(Root, "no-opener")).FullName);
             using (var key = Registry.LocalMachine.CreateSubKey(AddonKey))
                 key.SetValue("InstallPath", Path.Combine(Root, "install"));
             Data = new AddonData("Error add-on", Id, new Version(2, 0, 1));

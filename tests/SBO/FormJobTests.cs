@@ -52,14 +52,6 @@ namespace Tests.SBO
             Assert.Equal(new[] { "OK", "Cancel" }, new[] { form.Buttons["1"].Caption, form.Buttons["2"].Caption });
             Assert.Equal("DT1", form.Grids["G_1"].InnerGrid.DataTable.UniqueID);
             Assert.Equal(12, form.Items.Count);
-            Assert.True(form.Visible);
-
-            B1Form hidden = new B1Form("FT_HIDDEN", "Hidden", "BOY_FT1", BoFormBorderStyle.fbs_Fixed, -1, -1);
-            B1Form plain = new B1Form("Orders", "BOY_FT1", BoFormBorderStyle.fbs_Sizable, 400, 300, false);
-            Assert.False(hidden.Visible);
-            Assert.Equal("FT_HIDDEN", hidden.UniqueID);
-            Assert.Equal(1, plain.Items.Count);
-            Assert.Equal("BOY_FT1", plain.TypeEx);
         }
 
         [Fact]

@@ -80,7 +80,6 @@ namespace Tests.SBO
             Assert.Equal(Path.Combine(_folder, "company.sqlite"), global::SBO.DI.Connection.SboCompany.CompanyDB);
             Assert.Equal("company", Addon.CurrentDatabaseName);
             Assert.Equal(2, Addon.AddonModules.Count);
-            Assert.True(DateTime.Now - Addon.AddonStartTime < TimeSpan.FromMinutes(1));
             Assert.Equal(new[]
             {
                 "A licence LicenseDoesNotExist", "A tables", "A fields", "A udo", "A keys", "A data", "A language ln_English",

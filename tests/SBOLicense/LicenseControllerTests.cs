@@ -15,23 +15,13 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void DecryptLicenseData_EmptyData_IsNotValidWithReasonAndWarning()
+        public void L1_DecryptLicenseData_EmptyDataIsNotValidAndDataThatIsNoXmlIsInvalidStructure()
         {
             List<string> warnings;
             License license = Decrypt(string.Empty, out warnings);
-            Assert.Equal(SboLicenseStatus.NotValid, license.Status);
-            Assert.Equal("empty", license.InvalidReasonText);
-            Assert.Single(warnings);
-        }
-
-        [Fact]
-        public void DecryptLicenseData_DataThatIsNoXml_IsInvalidStructure()
-        {
-            List<string> warnings;
-            License license = Decrypt(Convert.ToBase64String(new byte[16] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 }), out warnings);
-            Assert.Equal(SboLicenseStatus.InvalidStructure, license.Status);
-            Assert.Equal("malformed", license.InvalidReasonText);
-            Assert.Single(warnings);
+            Assert.Equal(new object[] { SboLicenseStatus.NotValid, "empty", 1 }, new object[] { license.Status, license.InvalidReasonText, warnings.Count });
+            license = Decrypt(Convert.ToBase64String(new byte[16] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 }), out warnings);
+            Assert.Equal(new object[] { SboLicenseStatus.InvalidStructure, "malformed", 1 }, new object[] { license.Status, license.InvalidReasonText, warnings.Count });
         }
 
         private static void Validate(License license, string user, List<string> validNames)
@@ -41,7 +31,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void ValidateLicense_ExpiredWindow_IsLicenseExpiredWithFormattedReason()
+        public void L2_ValidateLicense_ExpiredWindow_IsLicenseExpiredWithFormattedReason()
         {
             // A result the library itself creates: its window is never set, so it lies in the past.
             License license = LicenseController.CreateNotValidLicense("start");
@@ -52,7 +42,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void ComponentStatus_FollowsValidationAndExpiry()
+        public void L3_ComponentStatus_FollowsValidationAndExpiry()
         {
             License license = LicenseController.CreateNotValidLicense("start");
             LicenseComponent component = new LicenseComponent();
@@ -68,7 +58,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void SpecialResults_CarryTheirStatusAndReason()
+        public void L4_SpecialResults_CarryTheirStatusAndReason()
         {
             Assert.Equal(SboLicenseStatus.LicenseDoesNotExist, LicenseController.CreateLicenseDoesNotExistLicense("none").Status);
             Assert.Equal("late", LicenseController.CreateTimeoutLicense("late").InvalidReasonText);
@@ -84,7 +74,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void GetActivateComponentRequest_BuildsThePostAddress()
+        public void L5_GetActivateComponentRequest_BuildsThePostAddress()
         {
             HttpWebRequest request = LicenseController.GetActivateComponentRequest("P", "C", "K", null);
             Assert.EndsWith("/activatecomponent/P/C/K/POST", request.RequestUri.AbsoluteUri);

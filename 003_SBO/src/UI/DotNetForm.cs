@@ -92,8 +92,8 @@ namespace SBO.UI
                 return;
             lock (OpenForms)
                 OpenForms.Remove(uniqueId);
-            if (form.IsHandleCreated && !form.IsDisposed)
-                form.Invoke(new MethodInvoker(form.Dispose));
+            if (!form.IsDisposed)
+                HosterController.MainHosterForm.Invoke(new MethodInvoker(form.Dispose));
         }
     }
 }
