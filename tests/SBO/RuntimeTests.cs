@@ -174,6 +174,10 @@ namespace Tests.SBO
             Assert.Equal(form.ClientWidth, control.Width);
             form.Close();
             Assert.True(control.IsDisposed);
+
+            // Code that closes every open form of the process closes the hoster too: the next control gets a new one.
+            System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList().ForEach(x => x.Invoke(new MethodInvoker(x.Close)));
+            Assert.True(new RuntimeForm().DotNetUserControls.Add(() => new UserControl(), new DockedPlacement()).IsHandleCreated);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using SBO.DI;
 using SBO.Enviroment;
 using SBO.Logging;
 using SBO.UI;
+using SBO.UI.HostedForm;
 using SBOLicense;
 
 namespace SBO.AddonLogic
@@ -245,6 +246,7 @@ namespace SBO.AddonLogic
                 Each(x => x.RemoveMenuItems());
             Each(x => x.EventShutdown(fullShutdown));
             Detach();
+            HosterController.Stop();
             Stopped.Set();
         }
 

@@ -11,7 +11,7 @@ using SBO.UI.HostedForm.Control;
 namespace SBO.UI.HostedForm
 {
     /// <summary>
-    /// Gives access to the one hoster of the process, started on first use.
+    /// Gives access to the one hoster of the process, started on first use and again when the one held was closed.
     /// </summary>
     internal static class HosterController
     {
@@ -24,8 +24,27 @@ namespace SBO.UI.HostedForm
             {
                 lock (Sync)
                 {
-                    return _mainHosterForm ?? (_mainHosterForm = HosterForm.Start());
+                    // The hoster is an open form of the process: code that closes every open form closes it too.
+                    if (_mainHosterForm == null || _mainHosterForm.IsDisposed || !_mainHosterForm.IsHandleCreated)
+                        _mainHosterForm = HosterForm.Start();
+                    return _mainHosterForm;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Closes the hoster on its thread and waits until that thread has ended (at the add-on's shutdown).
+        /// </summary>
+        internal static void Stop()
+        {
+            lock (Sync)
+            {
+                if (_mainHosterForm == null)
+                    return;
+                if (!_mainHosterForm.IsDisposed && _mainHosterForm.IsHandleCreated)
+                    _mainHosterForm.Invoke(new MethodInvoker(_mainHosterForm.Close));
+                _mainHosterForm.UiThread.Join();
+                _mainHosterForm = null;
             }
         }
     }
@@ -43,6 +62,8 @@ namespace SBO.UI.HostedForm
             Location = new Point(-32000, -32000);
             Size = new Size(1, 1);
         }
+
+        internal Thread UiThread { get; private set; }
 
         protected override bool ShowWithoutActivation
         {
@@ -77,6 +98,7 @@ namespace SBO.UI.HostedForm
             ready.Close();
             if (error != null)
                 throw new InvalidOperationException("The host for .NET controls could not be started: " + error.Message, error);
+            hoster.UiThread = thread;
             return hoster;
         }
 
