@@ -73,6 +73,11 @@ namespace Tests.SBO
             var rs = new B1Recordset("SELECT Code FROM [@BOY_HDR] ORDER BY Code");
             Assert.Equal(new[] { "1", "7", "a2" }, rs.Rows.Select(x => x.GetValueAsString("Code")).ToArray());
             Assert.True(rs.EoF);
+            rs.MoveLast();
+            Assert.Equal("a2", rs.GetValueAsString("Code"));
+            Assert.False(rs.EoF);
+            rs.MovePrevious();
+            Assert.Equal("7", rs.GetValueAsString("Code"));
             Assert.Empty(new B1Recordset("SELECT Code FROM [@BOY_HDR] WHERE 1 = 0").Rows);
         }
 

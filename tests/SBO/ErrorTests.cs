@@ -202,19 +202,23 @@ namespace Tests.SBO
             Assert.NotNull(DotNetForm.GetFormsByUniqueId(video.UniqueID));
         }
 
-        private B1Form OpenRemoteAccess(int employeeId, string user, string pass, int role)
+        private B1Form OpenRemoteAccess(int employeeId, string user, string pass, int role, string parentUniqueId = "closed-parent")
         {
             var recordset = (SAPbobsCOM.Recordset)_fixture.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
             recordset.DoQuery("DELETE FROM OHEM WHERE empID = " + employeeId);
             recordset.DoQuery(string.Format("INSERT INTO OHEM (empID, U_BOY_RA_USER, U_BOY_RA_PASS, U_BOY_RA_ROLE) VALUES ({0}, '{1}', '{2}', {3})", employeeId, user, pass, role));
-            EmployeeRemoteAccessForm.OpenForm(employeeId, "closed-parent");
+            EmployeeRemoteAccessForm.OpenForm(employeeId, parentUniqueId);
             return B1Form.GetFirstFormOfType(EmployeeRemoteAccessForm.FormType);
         }
 
         [Fact]
         public void E6_RemoteAccessDialogLoadsAndSavesTheEmployeesAccess()
         {
-            var form = OpenRemoteAccess(7, "jdoe", "secret", 1);
+            var employee = App.UserOpensSystemForm("60100");
+            ((EditText)employee.Items.Add("33", BoFormItemTypes.it_EDIT).Specific).Value = "";
+            employee.Items.Add("1", BoFormItemTypes.it_BUTTON);
+            employee.Items.Add("2", BoFormItemTypes.it_BUTTON);
+            var form = OpenRemoteAccess(7, "jdoe", "secret", 1, employee.UniqueID);
             Assert.Equal("jdoe", form.EditTexts["BOY_E1"].Value);
             Assert.Equal("DUMMY_%#¤%1", form.EditTexts["BOY_E2"].Value);
             Assert.Equal("1", form.ComboBoxes["BOY_CB1"].InnerComboBox.Value);
@@ -224,6 +228,9 @@ namespace Tests.SBO
             App.Forms.Item(form.UniqueID).Items.Item("1").Click();
             Assert.Equal("Remote access saved", App.StatusBar.LastText);
             Assert.False(B1Form.IsAnyFormOfTypeOpen(EmployeeRemoteAccessForm.FormType));
+            // The employee form is reloaded: the employee is searched in find mode, and the form stays open.
+            Assert.Equal(new object[] { true, BoFormMode.fm_FIND_MODE, "7" },
+                new object[] { B1Form.IsFormOpen(employee.UniqueID, false), employee.Mode, ((EditText)employee.Items.Item("33").Specific).Value });
             var saved = EmployeeRemoteAccessController.GetEmployeeData(7);
             Assert.Equal(new[] { "jsmith", "secret", "User" }, new[] { saved.User, saved.Pass, saved.Role.ToString() });
 

@@ -186,9 +186,8 @@ namespace SBO.DI
         {
             lock (this)
             {
-                // The counter is set to RecordCount, so EoF reads true after MoveLast even though
-                // the COM cursor sits on the last row; for 5 rows the counter becomes 5, not 4.
-                _counter = RecordCount;
+                // The counter stands on the last row, as the COM cursor does (0 when there are no rows).
+                _counter = Math.Max(RecordCount - 1, 0);
                 _innerRecordset.MoveLast();
             }
         }

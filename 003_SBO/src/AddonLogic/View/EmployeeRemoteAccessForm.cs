@@ -190,11 +190,11 @@ namespace SBO.AddonLogic.View
                 if (B1Form.IsFormOpen(parentFormUniqueId, false, out parentForm))
                 {
                     // Reloads the parent by finding the same employee: find mode, employee id into
-                    // item 33, then press button 2. Freeze hides the intermediate redraws.
+                    // item 33, then press button 1 (Find in find mode). Freeze hides the intermediate redraws.
                     parentForm.Freeze();
                     parentForm.SwitchToFind();
                     parentForm.EditTexts["33"].ValueAsInteger = employeeId;
-                    parentForm.Buttons["2"].Click();
+                    parentForm.Buttons["1"].Click();
                     parentForm.UnFreeze();
                 }
 
