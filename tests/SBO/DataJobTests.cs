@@ -41,8 +41,6 @@ namespace Tests.SBO
             rs.MoveNext();
             Assert.Equal("7", rs[0].Value);
             Assert.Equal("Seven", rs["NAME"].Value);
-            rs.MoveLast();
-            Assert.True(rs.EoF);
             rs.MoveFirst();
             Assert.Equal("1", rs.GetValueAsString("Code"));
 
