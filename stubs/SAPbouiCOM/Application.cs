@@ -71,10 +71,13 @@ namespace SAPbouiCOM
             return new FormCreationParams();
         }
 
+        /// <summary>Raises the menu event; menu 6913 (user-defined fields) opens the active form's sidebar before the after event.</summary>
         public void ActivateMenuItem(string MenuUID)
         {
             Pair(before =>
             {
+                if (!before && MenuUID == "6913")
+                    Forms.Active?.OpenSidebar();
                 var e = new SAPbouiCOM.MenuEvent { MenuUID = MenuUID, BeforeAction = before };
                 return Fire(MenuEvent, h => { bool b; h(ref e, out b); return b; });
             });
@@ -152,6 +155,48 @@ namespace SAPbouiCOM
                 lock (_nextSerial)
                     _nextSerial[type] = NextSerialNumber(type) + 1;
             return done;
+        }
+
+        /// <summary>The user right-clicks an item (or a matrix cell) of a form: et_RIGHT_CLICK before and after; false when a handler cancels.</summary>
+        public bool UserRightClicks(string FormUID, string ItemUID, int Row = -1, string ColUID = "")
+        {
+            Forms.Item(FormUID).Items.Item(ItemUID);
+            return Pair(before =>
+            {
+                var e = new ContextMenuInfo
+                {
+                    FormUID = FormUID, ItemUID = ItemUID, ColUID = ColUID, Row = Row, EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = before
+                };
+                return Fire(RightClickEvent, h => { bool b; h(ref e, out b); return b; });
+            });
+        }
+
+        /// <summary>The user prints (or previews) a form; false when a handler cancels the printing.</summary>
+        public bool UserPrints(string FormUID, bool WithPrintPreview = false)
+        {
+            var e = new PrintEventInfo { FormUID = Forms.Item(FormUID).Uid, WithPrintPreview = WithPrintPreview };
+            return Fire(PrintEvent, h => { bool b; h(ref e, out b); return b; });
+        }
+
+        /// <summary>The client collects the report data of a form for printing; false when a handler cancels.</summary>
+        public bool RaiseReportDataEvent(string FormUID)
+        {
+            var e = new ReportDataInfo { FormUID = Forms.Item(FormUID).Uid };
+            return Fire(ReportDataEvent, h => { bool b; h(ref e, out b); return b; });
+        }
+
+        /// <summary>A progress bar of the client moves on a step; false when a handler cancels.</summary>
+        public bool RaiseProgressBarEvent()
+        {
+            var e = new ProgressBarEvent();
+            return Fire(ProgressBarEvent, h => { bool b; h(ref e, out b); return b; });
+        }
+
+        /// <summary>The user acts on a cockpit widget (whose form, if it has one, has the widget's uid); false when a handler cancels.</summary>
+        public bool RaiseWidgetEvent(string WidgetUID)
+        {
+            var e = new WidgetData { WidgetUID = WidgetUID };
+            return Fire(WidgetEvent, h => { bool b; h(ref e, out b); return b; });
         }
 
         public void RaiseAppEvent(BoAppEventTypes EventType)

@@ -85,7 +85,8 @@ namespace SAPbouiCOM
         et_FORM_DEACTIVATE = 19,
         et_FORM_CLOSE = 20,
         et_FORM_RESIZE = 21,
-        et_FORM_DATA_ADD = 33
+        et_FORM_DATA_ADD = 33,
+        et_RIGHT_CLICK = 66
     }
 
     public enum BoStatusBarMessageType

@@ -39,19 +39,23 @@ namespace SAPbouiCOM
 
     public class ContextMenuInfo
     {
-        public string FormUID { get; }
-        public string ItemUID { get; }
-        public BoEventTypes EventType { get; }
+        public string FormUID { get; internal set; }
+        public string ItemUID { get; internal set; } = "";
+        public string ColUID { get; internal set; } = "";
+        public int Row { get; internal set; } = -1;
+        public BoEventTypes EventType { get; internal set; }
+        public bool BeforeAction { get; internal set; }
     }
 
     public class PrintEventInfo
     {
-        public string FormUID { get; }
+        public string FormUID { get; internal set; }
+        public bool WithPrintPreview { get; internal set; }
     }
 
     public class ReportDataInfo
     {
-        public string FormUID { get; }
+        public string FormUID { get; internal set; }
     }
 
     public class ProgressBarEvent
@@ -60,6 +64,6 @@ namespace SAPbouiCOM
 
     public class WidgetData
     {
-        public string WidgetUID { get; }
+        public string WidgetUID { get; internal set; }
     }
 }

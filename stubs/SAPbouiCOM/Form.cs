@@ -43,6 +43,7 @@ namespace SAPbouiCOM
         internal bool IsSystemForm { get; }
         internal bool IsClosed { get; set; }
         internal bool IsShown => _visible;
+        internal string SidebarUid { get; set; } = "";
 
         private int FrameHeight => _borderStyle == BoFormBorderStyle.fbs_FixedNoTitle ? 16 : 38;
 
@@ -51,7 +52,7 @@ namespace SAPbouiCOM
         public int TypeCount => Get(Count);
         public bool IsSystem => Get(IsSystemForm);
         public bool Modal => Get(false);
-        public string UDFFormUID => Get("");
+        public string UDFFormUID => Get(SidebarUid);
         public bool Selected => Get(_app.Forms.IsActive(this));
         public BoFormBorderStyle BorderStyle => Get(_borderStyle);
         public Items Items => Get(_items);
@@ -199,6 +200,13 @@ namespace SAPbouiCOM
         {
             Check();
             return FormXml.Save(this);
+        }
+
+        /// <summary>The form's user-defined fields open in a sidebar form of type "-" + its type, once.</summary>
+        internal void OpenSidebar()
+        {
+            if (SidebarUid == "")
+                SidebarUid = _app.UserOpensSystemForm("-" + Type)?.Uid ?? "";
         }
 
         internal void Init(BoFormBorderStyle borderStyle, string objectType)

@@ -85,6 +85,11 @@ namespace SAPbouiCOM
             }
         }
 
+        internal Form Active
+        {
+            get { lock (_forms) return _active; }
+        }
+
         internal bool IsActive(Form form)
         {
             lock (_forms)
@@ -125,7 +130,11 @@ namespace SAPbouiCOM
         internal void Remove(Form form)
         {
             lock (_forms)
+            {
                 _forms.Remove(form);
+                foreach (var parent in _forms.Where(x => x.SidebarUid == form.Uid))
+                    parent.SidebarUid = "";
+            }
             form.IsClosed = true;
             Leave(form);
         }

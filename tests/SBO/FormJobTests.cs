@@ -248,8 +248,12 @@ namespace Tests.SBO
             {
                 Assert.False(plain.IsWidgetForm);
                 Assert.True(widget.IsWidgetForm);
-                Assert.Null(plain.GetSidebar());
+                plain.Visible = true;
+                var sidebar = plain.GetSidebar();
                 Assert.Contains("6913", menus);
+                Assert.Equal("-BOY_FT10", sidebar.TypeEx);
+                Assert.Equal(sidebar.UniqueID, plain.GetSidebar().UniqueID);
+                Assert.Equal(plain.UniqueID, B1Form.GetParentFormToSidebar(sidebar.UniqueID).UniqueID);
                 Assert.Null(B1Form.GetParentFormToSidebar("FT_NONE"));
             }
             finally

@@ -49,6 +49,7 @@ namespace Tests.SBO
         {
             var filter = new AddonEventFilter();
             filter.Add(new AddonFilterEntry(BoEventTypes.et_ITEM_PRESSED, "139"));
+            filter.Add(new AddonFilterEntry(BoEventTypes.et_RIGHT_CLICK, RuntimeForm.Type));
             return filter;
         }
 
@@ -82,6 +83,38 @@ namespace Tests.SBO
             RuntimeLog.Add("A " + RuntimeLog.Phase(pVal));
             base.EventItem(pVal, eventForm);
         }
+
+        public override void EventRightClick(B1RightClickEvent pVal, B1Form eventForm)
+        {
+            RuntimeLog.Add("A right click " + pVal.InnerEvent.ItemUID + (pVal.InnerEvent.BeforeAction ? " before" : " after"));
+            base.EventRightClick(pVal, eventForm);
+        }
+
+        /// <summary>Vetoes every print.</summary>
+        public override void EventPrint(B1PrintEvent pVal, B1Form eventForm)
+        {
+            RuntimeLog.Add("A print " + eventForm.TypeEx);
+            base.EventPrint(pVal, eventForm);
+            pVal.BubbleEvent = false;
+        }
+
+        public override void EventReportData(B1ReportDataEvent pVal, B1Form eventForm)
+        {
+            RuntimeLog.Add("A report data " + eventForm.TypeEx);
+            base.EventReportData(pVal, eventForm);
+        }
+
+        public override void EventProgressBar(B1ProgressBarEvent pVal)
+        {
+            RuntimeLog.Add("A progress bar");
+            base.EventProgressBar(pVal);
+        }
+
+        public override void EventWidget(B1WidgetEvent pVal)
+        {
+            RuntimeLog.Add("A widget");
+            base.EventWidget(pVal);
+        }
     }
 
     /// <summary>
@@ -98,6 +131,10 @@ namespace Tests.SBO
             if (pVal.EventType == BoEventTypes.et_ITEM_PRESSED && !pVal.InnerEvent.BeforeAction)
                 RuntimeLog.Add("current form " + CurrentForm.UniqueID);
         }
+
+        public override void EventPrint(B1PrintEvent pVal, B1Form eventForm) { RuntimeLog.Add("adapter print " + CurrentForm.TypeEx); }
+        public override void EventReportData(B1ReportDataEvent pVal, B1Form eventForm) { RuntimeLog.Add("adapter report data " + CurrentForm.TypeEx); }
+        public override void EventProgressBar(B1ProgressBarEvent pVal) { RuntimeLog.Add("adapter progress bar"); }
     }
 
     [B1Form(Type, B1EventTypes.ItemPressed)]
@@ -128,6 +165,9 @@ namespace Tests.SBO
             if (VetoPress && pVal.IsItemPressed("GO"))
                 pVal.BubbleEvent = false;
         }
+
+        public override void EventRightClick(B1RightClickEvent pVal) { RuntimeLog.Add("form right click " + pVal.InnerEvent.ItemUID); }
+        public override void EventWidget(B1WidgetEvent pVal) { RuntimeLog.Add("form widget " + pVal.B1Form.TypeEx); }
     }
 
     /// <summary>

@@ -139,6 +139,25 @@ namespace Tests.SBO
         }
 
         [Fact]
+        public void S2_RightClickPrintReportDataProgressBarAndWidgetEventsReachTheModuleAndItsForms()
+        {
+            var form = new RuntimeForm();
+            RuntimeLog.Lines.Clear();
+            Assert.True(App.UserRightClicks(form.UniqueID, "GO"));
+            Assert.False(App.UserPrints(form.UniqueID, true));
+            Assert.True(App.RaiseReportDataEvent(form.UniqueID));
+            Assert.True(App.RaiseProgressBarEvent());
+            Assert.True(App.RaiseWidgetEvent(form.UniqueID));
+            Assert.True(App.RaiseWidgetEvent("NO_FORM"));
+            Assert.Equal(new[]
+            {
+                "A right click GO before", "form right click GO", "A right click GO after", "form right click GO",
+                "A print RT_FORM", "adapter print RT_FORM", "A report data RT_FORM", "adapter report data RT_FORM",
+                "A progress bar", "adapter progress bar", "A widget", "form widget RT_FORM"
+            }, Lines);
+        }
+
+        [Fact]
         public void S3_ExtendedFormsAreRegisteredCachedPerLanguageRemovedOnCloseAndSystemFormsWrapped()
         {
             var first = new RuntimeForm();

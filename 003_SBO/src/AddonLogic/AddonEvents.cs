@@ -115,9 +115,12 @@ namespace SBO.AddonLogic
         private static void OnWidgetEvent(ref WidgetData pWidgetData, out bool bubbleEvent)
         {
             var e = new B1WidgetEvent(pWidgetData);
+            // The module form handlers read the widget's form: a widget without an open form is not routed.
             if (e.B1Form != null)
+            {
                 Guard(() => ModuleFormAdapterExFormController.EventWidgetForSboFunctions(e, SboAssembly));
-            Route(e.B1Form, x => x.EventWidget(e), x => x.EventWidget(e));
+                Route(e.B1Form, x => x.EventWidget(e), x => x.EventWidget(e));
+            }
             bubbleEvent = e.BubbleEvent;
         }
 
