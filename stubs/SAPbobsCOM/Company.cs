@@ -42,7 +42,7 @@ namespace SAPbobsCOM
             "OUDO Code Name TYPE TableName LogTable CanCancel CanClose CanDelete CanYearTransfer ManageSeries CanFind CanLog",
             "UDO1 Code SonNum:i TableName LogName", "UDO2 Code ColumnNumber:i ColumnAlias ColumnDescription",
             "OUKD TableName KeyId:i KeyName UniqueKey TableID=ltrim(TableName,'@')", "UKD1 TableName KeyId:i ElementId:i ColAlias",
-            "@BOY_SBO_QUERYCACHE Code Name U_BOY_TSQL U_BOY_HANA U_BOY_VERSION:i"
+            "@BOY_SBO_QUERYCACHE Code Name U_BOY_TSQL U_BOY_HANA U_BOY_VERSION:i", "@BOY_SBO_VERSION Code Name U_BOY_VERSION"
         };
 
         private static readonly string[] DocumentTables =

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
@@ -103,6 +104,13 @@ namespace Tests.SBO
             if (StartupError != null)
                 throw StartupError;
         }
+
+        public override List<HelpButtonEntry> SetupHelpButtons()
+        {
+            var entry = new HelpButtonEntry(ErrorTestForm.FormType);
+            entry.HelpButtonItems.Add(new HelpButtonItem("HLP", "Totals", "The sum of all lines.", "http://help.example/totals", null));
+            return new List<HelpButtonEntry> { entry };
+        }
     }
 
     /// <summary>
@@ -121,6 +129,8 @@ namespace Tests.SBO
             if (!LoadedFromXml())
             {
                 Buttons.Add("GO", "Go", 80).Move(10, 10);
+                Buttons.Add("HLP", "?", 20).Move(100, 40);
+                Buttons.Add("NOHLP", "No help", 80).Move(10, 70);
                 SaveToXML();
             }
             Visible = true;

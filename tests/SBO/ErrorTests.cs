@@ -153,9 +153,15 @@ namespace Tests.SBO
             var parent = new ErrorTestForm();
             ErrorTestForm.HelpTopic = "orders";
             var helpFile = Path.Combine(_fixture.Root, "install") + "\\DocumentationFolder\\" + ErrorFixture.Id + ".chm";
-            var popup = new HelpButtonForm(parent.UniqueID, "Totals", "The sum of all lines.", "http://help.example/totals", null, 100, 100, 300, 20);
+            parent.Top = 200;
+            App.Forms.Item(parent.UniqueID).Items.Item("NOHLP").Click();
+            Assert.Null(B1Form.GetFirstFormOfType(HelpButtonForm.FormType));
+            App.Forms.Item(parent.UniqueID).Items.Item("HLP").Click();
+            var popup = B1Form.GetFirstFormOfType(HelpButtonForm.FormType);
             Assert.Equal("Totals", popup.StaticTexts["BOY_1"].Caption);
             Assert.Equal("The sum of all lines.", popup.UserDatasources["BOY_3"].ValueAsString);
+            // Right of the item (client left 100 + width 20, frame 16), a third of 300 above its top (client top 40, frame 38).
+            Assert.Equal(new[] { parent.Left + 136, 200 + 78 - 100, 300 }, new[] { popup.Left, popup.Top, popup.Height });
 
             App.Forms.Item(popup.UniqueID).Items.Item("BOY_4").Click();
             Assert.StartsWith("Could not open http://help.example/totals:", LastLogMessage());
@@ -301,6 +307,28 @@ namespace Tests.SBO
 
             Addon.ShowError(new InvalidOperationException("Menu – Already exists [66000-68]"));
             Assert.Single(ErrorForms());
+
+            // The error form of an unknown startup error opens during the start: it is no dead form of an earlier run.
+            ErrorForms().Single().Close();
+            _fixture.Restart(new DivideByZeroException("Setup"));
+            Assert.DoesNotContain("[DEAD FORM INSTANCE]", ErrorForms().Single().Title);
+        }
+
+        [Fact]
+        public void ResetXmlForAllUsers_DeletesTheUsersCachedXmlAtTheNextStartOnce()
+        {
+            var cached = Path.Combine(_fixture.Data.GetUserCachedDataFolder(), "OLD_3.xml");
+            Directory.CreateDirectory(Path.Combine(_fixture.Root, "install"));
+            File.WriteAllText(Path.Combine(_fixture.Root, "install", "Timestamp.ini"), "20261214_101010");
+            File.WriteAllText(cached, "<Application/>");
+            _fixture.Restart();
+            Assert.False(File.Exists(cached));
+            Assert.Equal("20261214_101010", File.ReadAllText(Path.Combine(_fixture.Data.GetUserCachedDataFolder(), "Timestamp.ini")));
+
+            File.WriteAllText(cached, "<Application/>");
+            _fixture.Restart();
+            Assert.True(File.Exists(cached));
+            File.Delete(Path.Combine(_fixture.Root, "install", "Timestamp.ini"));
         }
 
         [Fact]

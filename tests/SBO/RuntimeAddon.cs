@@ -64,6 +64,7 @@ namespace Tests.SBO
         public override void SetupWidgets() { RuntimeLog.Add("A widgets"); }
         public override void PostStartup() { RuntimeLog.Add("A post startup"); }
         public override void EventShutdown(bool fullShutdown) { RuntimeLog.Add("A shutdown " + fullShutdown); }
+        public override void EventUpgrade(Version previousVersion, Version runningVersion, ref bool metadataChanges) { RuntimeLog.Add("A upgrade " + previousVersion + " -> " + runningVersion); }
 
         public override PermissionTree SetupUserPermissionTree()
         {

@@ -88,6 +88,16 @@ namespace Tests.SBO
         }
 
         [Fact]
+        public void S1_AnotherVersionUpgradesTheModulesOnceAndIsKeptPerCompany()
+        {
+            var newer = new AddonData("Runtime test", "RuntimeTest", new Version(1, 3, 0));
+            Assert.True(Addon.Start("runtime-test", newer, new RuntimeModuleA(newer)));
+            Assert.True(Addon.Start("runtime-test", newer, new RuntimeModuleA(newer)));
+            Assert.Equal(new[] { "A upgrade 1.2.3 -> 1.3.0" }, Lines.Where(x => x.StartsWith("A upgrade")));
+            Assert.Equal("1.3.0", new B1Recordset("SELECT U_BOY_VERSION FROM [@BOY_SBO_VERSION] WHERE Code = 'RuntimeTest'").GetValueAsString("U_BOY_VERSION"));
+        }
+
+        [Fact]
         public void Licence_ModulesLearnThatNoLicenceExistsAndALicensedModuleDoesNotRun()
         {
             Assert.Equal(SboLicenseStatus.LicenseDoesNotExist, Addon.License.Status);

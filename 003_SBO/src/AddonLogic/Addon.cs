@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -27,6 +28,7 @@ namespace SBO.AddonLogic
         private static readonly ManualResetEvent Stopped = new ManualResetEvent(true);
         private static readonly List<ModuleAdapter> Modules = new List<ModuleAdapter>();
         private static readonly Dictionary<ModuleAdapter, AddonEventFilter> ModuleFilters = new Dictionary<ModuleAdapter, AddonEventFilter>();
+        private static readonly Dictionary<ModuleAdapter, List<HelpButtonEntry>> HelpButtons = new Dictionary<ModuleAdapter, List<HelpButtonEntry>>();
         private static readonly ModuleFormCollection SboForms = new ModuleFormCollection();
         private static AddonEventFilter _deadFormFilter = new AddonEventFilter();
         private static Application _application;
@@ -78,13 +80,15 @@ namespace SBO.AddonLogic
             try
             {
                 Connect(connectionString);
+                ResetCachedXmlOnNewTimestamp();
                 // A new run knows none of the forms that are open in the client (an earlier run's forms are marked dead).
+                var openBefore = B1Form.GetOpenFormsUIDs();
                 ModuleFormAdapterExFormController.ModuleForms.Clear();
                 ModuleFormAdapterExFormController.RegisterSboFunctionFormsWithAttributeAutomatically(addonData);
                 SboForms.Clear();
                 ModuleFormAdapterController.FindAndRegisterForms(SboAssembly, SboForms, addonData);
                 CheckLicense(modules);
-                SetupModules();
+                SetupModules(openBefore);
                 Stopped.Reset();
                 Attach();
                 Each(x => x.PostStartup());
@@ -140,8 +144,9 @@ namespace SBO.AddonLogic
         }
 
         /// <summary>
-        /// There is no licence data here, so the result is LicenseDoesNotExist. A module that requires its own licence
-        /// component runs only when the licence holds a valid one; the others learn the status through PostLicenseCheck.
+        /// The framework holds no licence data, so the status is LicenseDoesNotExist; the check stays in force: a module
+        /// that requires its own licence component runs only when the licence holds a valid one, and every running module
+        /// learns the status through PostLicenseCheck.
         /// </summary>
         private static void CheckLicense(IEnumerable<ModuleAdapter> modules)
         {
@@ -159,13 +164,56 @@ namespace SBO.AddonLogic
             Each(x => x.PostLicenseCheck(License.Status));
         }
 
-        private static void SetupModules()
+        /// <summary>
+        /// RendaTo's "Reset XML / All users" writes a new Timestamp.ini into the install folder: when it differs from the
+        /// copy kept in CachedData, the user's cached form XML is deleted and the new content kept there.
+        /// </summary>
+        private static void ResetCachedXmlOnNewTimestamp()
+        {
+            var timestamp = AddonData.GetInstallFolder() + "\\Timestamp.ini";
+            var kept = AddonData.GetUserCachedDataFolder() + "\\Timestamp.ini";
+            if (!File.Exists(timestamp) || File.Exists(kept) && File.ReadAllText(kept) == File.ReadAllText(timestamp))
+                return;
+            Directory.Delete(AddonData.GetUserCachedDataFolder(), true);
+            File.Copy(timestamp, AddonData.GetUserCachedDataFolder() + "\\Timestamp.ini");
+        }
+
+        /// <summary>
+        /// The version the add-on last ran with on this company (table @BOY_SBO_VERSION, Code = product identifier), or null.
+        /// </summary>
+        private static AddonVersion GetStoredVersion()
+        {
+            var stored = B1RecordsetCommand.Query(QueryParsingOptions.Default, "SELECT U_BOY_VERSION FROM [@BOY_SBO_VERSION] WHERE Code = @code",
+                new B1RecordsetCommandParameter("code", AddonData.ProductIdentifier));
+            return stored.EoF ? null : new AddonVersion(AddonData.ProductIdentifier, AddonData.ProductIdentifier, new Version(stored.GetValueAsString("U_BOY_VERSION")));
+        }
+
+        private static void StoreVersion(AddonVersion stored, AddonVersion running)
+        {
+            B1RecordsetCommand.Query(QueryParsingOptions.Default, stored == null
+                    ? "INSERT INTO [@BOY_SBO_VERSION] (Code, Name, U_BOY_VERSION) VALUES (@code, @name, @version)"
+                    : "UPDATE [@BOY_SBO_VERSION] SET U_BOY_VERSION = @version WHERE Code = @code",
+                new B1RecordsetCommandParameter("code", running.Code), new B1RecordsetCommandParameter("name", running.ProductIdentifier),
+                new B1RecordsetCommandParameter("version", running.Version.ToString()));
+        }
+
+        private static void SetupModules(ICollection<string> openBefore)
         {
             var metadataChanges = false;
             Each(x => x.SetupTables(ref metadataChanges));
             Each(x => x.SetupFields(ref metadataChanges));
             Each(x => x.SetupUDO(ref metadataChanges));
             Each(x => x.SetupKeys(ref metadataChanges));
+            Guard(() =>
+            {
+                // An add-on that last ran with another version upgrades its modules, then the running version is kept.
+                var stored = GetStoredVersion();
+                var running = new AddonVersion(AddonData.ProductIdentifier, AddonData.ProductIdentifier, AddonData.AddOnVersion);
+                if (stored != null && stored.Version != running.Version)
+                    Each(x => x.EventUpgrade(stored.Version, running.Version, ref metadataChanges));
+                if (stored == null || stored.Version != running.Version)
+                    StoreVersion(stored, running);
+            });
             if (metadataChanges)
                 Log.WriteDefaultLogEntry(AddonData.AddonHumanName + " changed the database structure");
             Each(x => x.SetupData());
@@ -182,6 +230,7 @@ namespace SBO.AddonLogic
             });
             Each(x => x.SetupMenuItems());
             ModuleFilters.Clear();
+            HelpButtons.Clear();
             var formFilter = ModuleFormAdapterExFormController.SetupEventFilter();
             Each(x =>
             {
@@ -200,6 +249,10 @@ namespace SBO.AddonLogic
                 filter.Entries.AddRange(formTypes.Select(t => new AddonFilterEntry(BoEventTypes.et_FORM_RESIZE, t)));
                 if (formTypes.Count > 0)
                     filter.Entries.Add(new AddonFilterEntry(BoEventTypes.et_DOUBLE_CLICK, "285") { ItemUid = "3" });
+                // A press of an item that has a help entry opens the help popup beside it.
+                HelpButtons[x] = x.SetupHelpButtons() ?? new List<HelpButtonEntry>();
+                filter.Entries.AddRange(HelpButtons[x].SelectMany(h => h.HelpButtonItems.Select(i =>
+                    new AddonFilterEntry(BoEventTypes.et_ITEM_PRESSED, h.FormType) { ItemUid = i.ItemUid })));
                 ModuleFilters[x] = filter;
             });
             Each(x => RegisterPermissionTree(x.SetupUserPermissionTree()));
@@ -207,8 +260,8 @@ namespace SBO.AddonLogic
             Each(x => x.SetupLastValueItems());
             ModuleFormAdapterExFormController.DeadFormActions.Clear();
             Each(x => ModuleFormAdapterExFormController.DeadFormActions.AddRange(x.SetupDebugDeadFormActions() ?? new List<DeadFormAction>()));
-            // Forms of a registered type that are open now belong to an earlier run of the add-on.
-            ModuleFormAdapterExFormController.MarkCurrentOpenFormsAsDead();
+            // Forms of a registered type that were open before this start belong to an earlier run of the add-on.
+            ModuleFormAdapterExFormController.MarkCurrentOpenFormsAsDead(openBefore);
             _deadFormFilter = new AddonEventFilter();
             ModuleFormAdapterExFormController.SetupEventFilterForDeadForms(_deadFormFilter);
         }

@@ -58,7 +58,7 @@ namespace SBO.AddonLogic
             return GetInstallFolder() + "\\DocumentationFolder";
         }
 
-        private string GetInstallFolder()
+        internal string GetInstallFolder()
         {
             using (var key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\WOW6432Node\\SAP\\Addon\\" + ProductIdentifier))
             {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using SAPbouiCOM;
 using SBO.AddonLogic.Control;
+using SBO.AddonLogic.View;
 using SBO.UI;
 using SBO.UI.Events;
 
@@ -50,7 +51,11 @@ namespace SBO.AddonLogic
             Guard(() => ModuleFormAdapterExFormController.EventItemForSboFunctions(e, SboAssembly));
             Guard(() => HostedB1FormAdapterController.EventItem(e));
             Guard(() => ReloadDeadForm(e, form));
-            Route(form, x => x.EventItem(e, form), x => x.EventItem(e, form), x => IsCovered(x, info.EventType, info.FormTypeEx, info.ItemUID));
+            Route(form, x => x.EventItem(e, form), x =>
+            {
+                x.EventItem(e, form);
+                ShowHelpButton(x, e, form);
+            }, x => IsCovered(x, info.EventType, info.FormTypeEx, info.ItemUID));
             bubbleEvent = e.BubbleEvent;
         }
 
@@ -163,6 +168,26 @@ namespace SBO.AddonLogic
             if (deadFormAction != null && deadFormAction.ActionOnReload != null)
                 deadFormAction.ActionOnReload(form);
             form.Close();
+        }
+
+        /// <summary>
+        /// A press of an item that the module lists in SetupHelpButtons for the form's type opens HelpButtonForm to the
+        /// right of the item (its top a third of the popup above the item's, on screen), its indicator at the item's middle.
+        /// </summary>
+        private static void ShowHelpButton(ModuleAdapter module, B1ItemEvent e, B1Form form)
+        {
+            var help = HelpButtons[module].Where(x => x.FormType == e.FormTypeEx).SelectMany(x => x.HelpButtonItems)
+                .FirstOrDefault(x => e.IsItemPressed(x.ItemUid));
+            if (help == null)
+                return;
+            const int height = 300;
+            var item = form.Items[help.ItemUid];
+            // The form's frame lies left of and above its client area, where the item is placed.
+            var itemLeft = form.Left + form.Width - form.ClientWidth + item.Left;
+            var itemTop = form.Top + form.Height - form.ClientHeight + item.Top;
+            var top = Math.Max(0, itemTop - height / 3);
+            new HelpButtonForm(form.UniqueID, help.Header, help.Message, help.MoreInformationLink, help.AdditionalSource, top,
+                itemLeft + item.Width, height, itemTop - top + item.Height / 2 - 4);
         }
 
         private static bool IsCovered(ModuleAdapter module, BoEventTypes eventType, string formType, string itemUid)

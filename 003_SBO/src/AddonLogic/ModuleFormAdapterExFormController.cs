@@ -439,7 +439,7 @@ namespace SBO.AddonLogic
             }
         }
 
-        internal static void MarkCurrentOpenFormsAsDead()
+        internal static void MarkCurrentOpenFormsAsDead(ICollection<string> openFormUids)
         {
             // Form types in this list get the RELOAD button even though they are user forms.
             var exceptFormTypes = new List<string>
@@ -455,7 +455,7 @@ namespace SBO.AddonLogic
             foreach (var deadformType in DeadFormTypes)
             {
                 var formType = deadformType.Key;
-                var all = SBO.UI.B1Form.GetFormsOfType(formType);
+                var all = SBO.UI.B1Form.GetFormsOfType(formType).Where(x => openFormUids.Contains(x.UniqueID));
                 foreach (var item in all)
                 {
                     try
