@@ -81,8 +81,8 @@ namespace SBO.AddonLogic
             {
                 Connect(connectionString);
                 ResetCachedXmlOnNewTimestamp();
-                // A new run knows none of the forms that are open in the client (an earlier run's forms are marked dead).
                 var openBefore = B1Form.GetOpenFormsUIDs();
+                // A new run knows none of the forms that are open in the client (an earlier run's forms are marked dead).
                 ModuleFormAdapterExFormController.ModuleForms.Clear();
                 ModuleFormAdapterExFormController.RegisterSboFunctionFormsWithAttributeAutomatically(addonData);
                 SboForms.Clear();
@@ -209,10 +209,11 @@ namespace SBO.AddonLogic
                 // An add-on that last ran with another version upgrades its modules, then the running version is kept.
                 var stored = GetStoredVersion();
                 var running = new AddonVersion(AddonData.ProductIdentifier, AddonData.ProductIdentifier, AddonData.AddOnVersion);
-                if (stored != null && stored.Version != running.Version)
+                if (stored != null && stored.Version == running.Version)
+                    return;
+                if (stored != null)
                     Each(x => x.EventUpgrade(stored.Version, running.Version, ref metadataChanges));
-                if (stored == null || stored.Version != running.Version)
-                    StoreVersion(stored, running);
+                StoreVersion(stored, running);
             });
             if (metadataChanges)
                 Log.WriteDefaultLogEntry(AddonData.AddonHumanName + " changed the database structure");
