@@ -157,24 +157,24 @@ namespace SAPbouiCOM
             return done;
         }
 
-        /// <summary>The user right-clicks an item (or a matrix cell) of a form: et_RIGHT_CLICK before and after; false when a handler cancels.</summary>
-        public bool UserRightClicks(string FormUID, string ItemUID, int Row = -1, string ColUID = "")
+        /// <summary>The user right-clicks an item of a form: et_RIGHT_CLICK before and after; false when a handler cancels.</summary>
+        public bool UserRightClicks(string FormUID, string ItemUID)
         {
             Forms.Item(FormUID).Items.Item(ItemUID);
             return Pair(before =>
             {
                 var e = new ContextMenuInfo
                 {
-                    FormUID = FormUID, ItemUID = ItemUID, ColUID = ColUID, Row = Row, EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = before
+                    FormUID = FormUID, ItemUID = ItemUID, EventType = BoEventTypes.et_RIGHT_CLICK, BeforeAction = before
                 };
                 return Fire(RightClickEvent, h => { bool b; h(ref e, out b); return b; });
             });
         }
 
         /// <summary>The user prints (or previews) a form; false when a handler cancels the printing.</summary>
-        public bool UserPrints(string FormUID, bool WithPrintPreview = false)
+        public bool UserPrints(string FormUID)
         {
-            var e = new PrintEventInfo { FormUID = Forms.Item(FormUID).Uid, WithPrintPreview = WithPrintPreview };
+            var e = new PrintEventInfo { FormUID = Forms.Item(FormUID).Uid };
             return Fire(PrintEvent, h => { bool b; h(ref e, out b); return b; });
         }
 

@@ -41,8 +41,6 @@ namespace SAPbouiCOM
     {
         public string FormUID { get; internal set; }
         public string ItemUID { get; internal set; } = "";
-        public string ColUID { get; internal set; } = "";
-        public int Row { get; internal set; } = -1;
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
     }
@@ -50,7 +48,6 @@ namespace SAPbouiCOM
     public class PrintEventInfo
     {
         public string FormUID { get; internal set; }
-        public bool WithPrintPreview { get; internal set; }
     }
 
     public class ReportDataInfo

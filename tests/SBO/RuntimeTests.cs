@@ -154,7 +154,7 @@ namespace Tests.SBO
             var form = new RuntimeForm();
             RuntimeLog.Lines.Clear();
             Assert.True(App.UserRightClicks(form.UniqueID, "GO"));
-            Assert.False(App.UserPrints(form.UniqueID, true));
+            Assert.False(App.UserPrints(form.UniqueID));
             Assert.True(App.RaiseReportDataEvent(form.UniqueID));
             Assert.True(App.RaiseProgressBarEvent());
             Assert.True(App.RaiseWidgetEvent(form.UniqueID));
