@@ -92,6 +92,10 @@ namespace Tests.RendaTo
             Assert.False(option.IsFilePresent(FileLocation.UserFolder));
             option.DeleteFile(FileLocation.AddOnFolder);
             Assert.False(option.IsFilePresent(FileLocation.AddOnFolder));
+
+            var suppress = new FileOptionController(FileType.SuppressUnableToCast, _addon.FolderPath, _install);
+            suppress.CreateFile(FileLocation.UserFolder);
+            Assert.True(suppress.IsFilePresent(FileLocation.UserFolder));
         }
 
         [Fact]

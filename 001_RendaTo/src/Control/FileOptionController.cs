@@ -46,6 +46,8 @@ namespace RendaTo.Control
         private const string DiApiConnectMethod = "DI_API_CONNECT_METHOD.txt";
         private const string EnableExtendedStartupLogging = "ENABLE_EXTENDED_STARTUP_LOGGING.txt";
         private const string EnableExtendedBusinessLogicLogging = "ENABLE_EXTENDED_BUSINESSLOGIC_LOGGING.txt";
+        private const string SuppressUnableToCast = "SUPPRESS_UNABLE_TO_CAST.txt";
+        private const string CreateDmpOnRecordsetException = "CREATE_DMP_ON_RECORDSET_EXCEPTION.txt";
 
         public FileOptionController(FileType fileType, string userPath, string addonPath)
         {
@@ -226,6 +228,10 @@ namespace RendaTo.Control
                     return locationFolder + @"\" + EnableExtendedStartupLogging;
                 case FileType.ExtendedLogBusinessLogic:
                     return locationFolder + @"\" + EnableExtendedBusinessLogicLogging;
+                case FileType.SuppressUnableToCast:
+                    return locationFolder + @"\" + SuppressUnableToCast;
+                case FileType.CreateDmpOnRecordsetException:
+                    return locationFolder + @"\" + CreateDmpOnRecordsetException;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
