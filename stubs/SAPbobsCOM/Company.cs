@@ -41,7 +41,7 @@ namespace SAPbobsCOM
             "OUTB TableName Descr ObjectType:i",
             "OUDO Code Name TYPE TableName LogTable CanCancel CanClose CanDelete CanYearTransfer ManageSeries CanFind CanLog",
             "UDO1 Code SonNum:i TableName LogName", "UDO2 Code ColumnNumber:i ColumnAlias ColumnDescription",
-            "OUKD TableName KeyId:i KeyName UniqueKey TableID=ltrim(TableName,'@')", "UKD1 TableName KeyId:i ElementId:i ColAlias",
+            "OUKD TableName KeyId:i KeyName UniqueKey", "UKD1 TableName KeyId:i ElementId:i ColAlias",
             "@BOY_SBO_QUERYCACHE Code Name U_BOY_TSQL U_BOY_HANA U_BOY_VERSION:i", "@BOY_SBO_VERSION Code Name U_BOY_VERSION"
         };
 
@@ -212,11 +212,6 @@ namespace SAPbobsCOM
                 var parts = table.Split(' ');
                 var columns = parts.Skip(1).Select(column =>
                 {
-                    var generated = column.Split(new[] { '=' }, 2);
-                    if (generated.Length == 2)
-                    {
-                        return "[" + generated[0] + "] TEXT COLLATE NOCASE GENERATED ALWAYS AS (" + generated[1] + ")";
-                    }
                     var typed = column.Split(':');
                     var type = typed.Length == 1 ? "TEXT COLLATE NOCASE" : typed[1] == "i" ? "int" : "datetime";
                     return "[" + typed[0] + "] " + type;

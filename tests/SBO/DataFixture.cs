@@ -63,6 +63,17 @@ namespace Tests.SBO
         [B1SubTable("@BOY_LIN", "Code", "Code")] public List<DataLine> Lines { get; set; }
     }
 
+    /// <summary>
+    /// Numbers kept in text columns, which may be empty.
+    /// </summary>
+    [B1Table("@BOY_TXT")]
+    public class TextNumbers : IB1Object
+    {
+        [B1Field("Code")] public string Code { get; set; }
+        [B1Field("U_Num")] public int Number { get; set; }
+        [B1Field("U_Amt")] public decimal Amount { get; set; }
+    }
+
     [B1Table("@BOY_LIN")]
     public class DataLine : IB1Object
     {

@@ -149,6 +149,9 @@ namespace Tests.SBO
             Assert.Equal("Seven", B1XmlRecordset.GetStringValueFromSQL("SELECT Name FROM [@BOY_HDR] WHERE Code = '7'"));
             var header = B1XmlRecordset.ObjectGenerator<DataHeader>.GetUserTableRecord("1");
             Assert.Equal(new object[] { "One", 2.5m, 2 }, new object[] { header.Name, header.Amount, header.Lines.Count });
+            DataFixture.Sql("CREATE TABLE [@BOY_TXT] (Code TEXT, U_Num TEXT, U_Amt TEXT); INSERT INTO [@BOY_TXT] VALUES ('1', '', '')");
+            var empty = B1XmlRecordset.ObjectGenerator<TextNumbers>.GetUserTableRecord("1");
+            Assert.Equal(new object[] { 0, 0m }, new object[] { empty.Number, empty.Amount });
 #pragma warning restore 618
         }
 
@@ -171,6 +174,14 @@ namespace Tests.SBO
             Assert.Equal(new object[] { "Master_data", true, true, "BOY_MDL/BOY_MDLLOG" }, new object[] { master.Name, master.CanDelete, master.CanLog,
                 string.Join(",", master.Lines.Select(x => x.TableName + "/" + x.LogName)) });
             Assert.Equal(new[] { "Code", "Name" }, B1Recordset.GetArrayAsStrings("SELECT ColumnAlias FROM UDO2 WHERE Code = 'BOY_MD' ORDER BY ColumnNumber"));
+
+            // A new title, logging removed and a new child table reach the existing UDO.
+            UserDefinedObjects.AddMasterDataUdo("BOY_MD", "Master data 2", "@BOY_MDT", false, true, false, null,
+                new UserDefinedObjectsLines { { "@BOY_MDL", "@BOY_MDLLOG" }, { "@BOY_MDL2", null } }, ref changes);
+            UserDefinedObjects.ClearCache();
+            master = UserDefinedObjects.GetAllUdos()["BOY_MD"];
+            Assert.Equal(new object[] { "Master_data_2", false, "BOY_MDL/BOY_MDLLOG,BOY_MDL2/" }, new object[] { master.Name, master.CanLog,
+                string.Join(",", master.Lines.Select(x => x.TableName + "/" + x.LogName)) });
 
             UserDefinedObjects.Remove("BOY_DOC", ref changes);
             UserDefinedObjects.ClearCache();
@@ -203,18 +214,18 @@ namespace Tests.SBO
         {
             DataFixture.Sql("INSERT INTO OCRY VALUES ('DK', 'Denmark', 1), ('US', 'USA', 2)");
             DataFixture.Sql("INSERT INTO OADF VALUES (1, 'DK', '$1 $T$N$3 $2$N$6[UD]'), (2, 'US', '$1$N$2, $5[D] $3$N$6[D]')");
-            DataFixture.Sql("INSERT INTO OCST VALUES ('NY', 'New York', 'US')");
+            DataFixture.Sql("INSERT INTO OCST VALUES ('NY', 'New York', 'US'), ('CA', 'California', 'US')");
             DataFixture.Sql("INSERT INTO OCRD (CardCode, CardName, CardType, Country, State1) VALUES ('C1', 'A', 'L', 'US', 'NY')");
             DataFixture.Sql("INSERT INTO OINV (DocEntry, CardCode) VALUES (10, 'C1')");
             var bp = (BusinessPartners)_fixture.Company.GetBusinessObject(BoObjectTypes.oBusinessPartners);
             Assert.True(bp.GetByKey("C1"));
-            Assert.Equal(string.Join(Environment.NewLine, "Main St", "Albany, New York 12207", "USA"),
-                AddressFunctions.GetAddressAsString(bp, new B1Address("Main St", "1", "Albany", "12207", "", "NY", "", "")));
+            Assert.Equal(string.Join(Environment.NewLine, "Main St", "Fresno, California 93650", "USA"),
+                AddressFunctions.GetAddressAsString(bp, new B1Address("Main St", "1", "Fresno", "93650", "", "CA", "", "")));
             Assert.Equal("$1 $T$N$3 $2$N$6[UD]", AddressFunctions.GetFormatByCountry("DK"));
             Assert.Equal(string.Empty, AddressFunctions.GetFormatByCountry("XX"));
             Assert.Equal("$1$N$2, $5[D] $3$N$6[D]", AddressFunctions.GetFormatByDocument(10, BoObjectTypes.oInvoices));
 
-            var split = new AddressFunctions("$1 $T$N$3 $2$N$6", "Vej 12\r2100 Kbh\rDK", " ");
+            var split = new AddressFunctions("$1 $T$N$3 $2$N$6", "Vej 12\r\n2100 Kbh\r\nDK", " ");
             Assert.Equal(new[] { "Vej", "12", "2100", "Kbh", "DK", "Denmark" },
                 new[] { split.Street, split.StreetNo, split.ZipCode, split.City, split.CountryShort, split.CountryLong });
             split.CountryLong = "USA";

@@ -69,7 +69,7 @@ namespace Tests.SBO
             bool changes = false;
             UserDefinedObjects.AddMasterDataUdo("BOY_CHG", "Changes", "BOY_CHG", false, true, false, null, ref changes);
             changes = false;
-            UserDefinedObjects.AddMasterDataUdo("BOY_CHG", "Renamed", "BOY_CHG", true, true, true, null, ref changes);
+            UserDefinedObjects.AddMasterDataUdo("BOY_CHG", "Changes", "BOY_CHG", true, true, true, null, ref changes);
             Assert.False(changes);
 
             var lines = new UserDefinedObjectsLines { { "@BOY_CHGL1", null } };

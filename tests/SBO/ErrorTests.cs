@@ -296,6 +296,11 @@ namespace Tests.SBO
             _fixture.Restart(new TypeInitializationException("SBO.DI.Connection", new OutOfMemoryException()));
             Assert.Contains("threw an exception). Would you like the add-on to automatically fix this issue?", App.LastMessageBoxText);
             Assert.Single(ErrorForms());
+
+            // The same error on a client with Dutch language settings.
+            App.NextMessageBoxAnswer = 1;
+            _fixture.Restart(new InvalidOperationException("De type-initialisatiefunctie voor SBO.DI.Connection heeft een uitzondering veroorzaakt."));
+            Assert.Contains("reinstall the DI-API", App.LastMessageBoxText);
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using SAPbouiCOM;
 using SBO.AddonLogic;
 using SBO.DI;
 using SBO.UI;
+using SBO.UI.FormItems;
 using SBOLicense;
 using Xunit;
 using Application = SAPbouiCOM.Application;
@@ -192,6 +193,12 @@ namespace Tests.SBO
             App.Forms.Item(form.UniqueID).Resize(500, 350);
             Assert.Equal(400, form.Buttons["GO"].Left);
             Assert.Equal(300, form.Buttons["GO"].Top);
+
+            // Anchored again while the form is 100 wider than designed: it keeps its distance to the right edge.
+            form.B1Anchors.Add(form.Buttons["GO"], B1AnchorStyles.Right | B1AnchorStyles.Bottom);
+            App.Forms.Item(form.UniqueID).Resize(600, 400);
+            Assert.Equal(500, form.Buttons["GO"].Left);
+            Assert.Equal(350, form.Buttons["GO"].Top);
         }
 
         [Fact]

@@ -118,9 +118,10 @@ namespace SBO.AddonLogic
                     }
                     else
                     {
-                        // Not anchored left means the item follows the right edge by the full
-                        // width change from design size.
-                        item.Left = left + deltaWidth;
+                        // Not anchored left means the item keeps the distance to the right edge
+                        // that it had when added; an item brought back to design width above
+                        // moves by the width it lost.
+                        item.Left = left + width - resizeItem.FormWidthDuringAdd + (resizeItem.OriginalItemWidth - itemWidth);
                     }
 
                     //Setting top

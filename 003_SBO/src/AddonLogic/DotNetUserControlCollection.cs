@@ -64,17 +64,22 @@ namespace SBO.AddonLogic
             if (_timer == null)
                 _timer = new System.Threading.Timer(RefreshWindowCallback, null, new TimeSpan(0), new TimeSpan(0, 0, 1));
 
-            Controls.Add(dotNetU);
+            lock (Controls)
+                Controls.Add(dotNetU);
             return dotNetU.CreatedUserControl as T;
         }
 
         /// <summary>
-        /// Runs on a timer thread; each control's exception is logged so one failing control does
-        /// not stop the others.
+        /// Runs on a timer thread over a copy of the list, so a control added meanwhile waits for
+        /// the next round; each control's exception is logged so one failing control does not stop
+        /// the others, and each control is touched on its own thread.
         /// </summary>
         private void RefreshWindowCallback(object state)
         {
-            foreach (var userControl in Controls)
+            DotNetUserControl[] controls;
+            lock (Controls)
+                controls = Controls.ToArray();
+            foreach (var userControl in controls)
             {
                 try
                 {

@@ -360,8 +360,18 @@ namespace SBO.AddonLogic
                         // loading and setup.
                         _isNextFormAFormHistoryWindow = true;
 
-                        // Requires a public parameterless constructor on the derived form type.
-                        var newForm = Activator.CreateInstance(GetType()) as ModuleFormAdapterEx;
+                        ModuleFormAdapterEx newForm;
+                        try
+                        {
+                            // Requires a public parameterless constructor on the derived form type.
+                            newForm = Activator.CreateInstance(GetType()) as ModuleFormAdapterEx;
+                        }
+                        finally
+                        {
+                            // The new form consumes the flag while it loads; one that failed or
+                            // never loaded must not leave it set for the next form.
+                            _isNextFormAFormHistoryWindow = false;
+                        }
 
                         if (newForm == null)
                         {

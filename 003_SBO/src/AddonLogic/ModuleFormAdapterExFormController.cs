@@ -217,9 +217,9 @@ namespace SBO.AddonLogic
             var systemForm = DecoratedSystemForms.Where(x => x.Key.FormType == pVal.FormTypeEx).ToList();
             if (systemForm.Any() && pVal.IsFormLoading())
             {
-                // Compares Type.FullName, which uses '+' for nested types, whereas the module list
-                // uses Namespace.Name, so nested form classes never match here.
-                foreach (var systemFormType in systemForm.Where(x => formsForModule.Contains(x.Value.FullName)))
+                // Compared as Namespace.Name, as the module list holds it, so nested form classes
+                // match too.
+                foreach (var systemFormType in systemForm.Where(x => formsForModule.Contains(GetFullNameFromType(x.Value))))
                 {
                     var modForm = Activator.CreateInstance(systemFormType.Value) as ModuleFormSystemForm;
                     if (modForm != null)

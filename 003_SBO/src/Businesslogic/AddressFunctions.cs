@@ -105,7 +105,7 @@ namespace SBO.Businesslogic
             string country = !string.IsNullOrEmpty(address.CountryCode) ? address.CountryCode : bp.Country;
             var dl = DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance();
             string countryName = dl.GetValueAsString("SELECT Name FROM OCRY WHERE Code = '" + EscapeSqlValue(country) + "'");
-            string stateName = dl.GetValueAsString("SELECT Name FROM OCST WHERE Code = '" + EscapeSqlValue(bp.BillToState) +  "' AND Country = '" + EscapeSqlValue(country) + "'");
+            string stateName = dl.GetValueAsString("SELECT Name FROM OCST WHERE Code = '" + EscapeSqlValue(address.StateCode) +  "' AND Country = '" + EscapeSqlValue(country) + "'");
             var format = GetFormatByBusinessPartner(bp.CardCode);
             // "$L[...]" sections are dropped whole, including the closing bracket. For "A$L[x]B"
             // the result is "AB".
@@ -435,9 +435,9 @@ namespace SBO.Businesslogic
                             break;
                         // Skip the line break
                         case NewlineCode:
-                            // Advances exactly one character, past the "\r" the previous part
-                            // stopped on.
-                            sIndex++;
+                            // Advances past the "\r" the previous part stopped on, and past the
+                            // "\n" of a "\r\n".
+                            sIndex += string.CompareOrdinal(address, sIndex, "\r\n", 0, 2) == 0 ? 2 : 1;
                             break;
                         // Unknown codes consume no text, so the text they stand for is read as
                         // part of the next field.

@@ -1375,6 +1375,7 @@ namespace SBO.DI
                     {
                         case B1ValueType.String:
                         case B1ValueType.UserTableAlphanumeric:
+                        case B1ValueType.UserTableRemark:
                             var stringValue = rs.GetValueAsString(map.PropertyIdentifier.Uid);
                             map.PropertyInfo.SetValue(@object, stringValue, null);
                             if (headerPropertyUid != null &&
@@ -1408,9 +1409,9 @@ namespace SBO.DI
                             }
                             break;
                         case B1ValueType.Short:
-                        case B1ValueType.UserTableRemark:
+                            // Read as decimal and given in the property's own type.
                             var shortValue = rs.GetValueAsDecimal(map.PropertyIdentifier.Uid);
-                            map.PropertyInfo.SetValue(@object, shortValue, null);
+                            map.PropertyInfo.SetValue(@object, Convert.ChangeType(shortValue, map.PropertyInfo.PropertyType, CultureInfo.InvariantCulture), null);
                             if (headerPropertyUid != null &&
                                 headerPropertyUid.ToUpperInvariant() == map.PropertyIdentifier.Uid.ToUpperInvariant())
                             {
@@ -1590,9 +1591,8 @@ namespace SBO.DI
                 return GetNextAutoCodeWithNameTakenIntoAccountHana(userTable);
             }
             // Only codes for which ISNUMERIC is 1 are considered; for codes 1, 7 and "A3" the
-            // result is 8. An empty table yields NULL, which the integer getter turns into 0, not
-            // 1.
-            return GetIntegerValueFromSQL(string.Format("SELECT MAX(CAST(code AS INT))+1 as nextcode FROM {0} WHERE ISNUMERIC(Code)=1", userTable));
+            // result is 8, and for an empty table 1, as on HANA.
+            return GetIntegerValueFromSQL(string.Format("SELECT COALESCE(MAX(CAST(code AS INT)), 0)+1 as nextcode FROM {0} WHERE ISNUMERIC(Code)=1", userTable));
         }
 
         private static int GetNextAutoCodeWithNameTakenIntoAccountHana(string userTable)

@@ -174,10 +174,10 @@ namespace SBO.DI
         /// <returns></returns>
         public int GetValueAsInteger(string fieldName)
         {
-            // This getter has no empty check, so an empty value throws FormatException here. The
-            // row-level GetValueAsInteger returns 0 instead. Parsing also uses the current
-            // culture, not invariant.
-            return Convert.ToInt32(GetValueAsString(fieldName));
+            // An empty value gives 0, as in the row-level GetValueAsInteger. Parsing uses the
+            // current culture, not invariant.
+            string val = GetValueAsString(fieldName);
+            return string.IsNullOrEmpty(val) ? 0 : Convert.ToInt32(val);
         }
 
         /// <summary>
@@ -187,9 +187,10 @@ namespace SBO.DI
         /// <returns></returns>
         public double GetValueAsDouble(string fieldName)
         {
-            // Also without an empty check, unlike the row-level version. Invariant culture means
-            // "1.5" reads as 1.5 whatever the thread culture.
-            return Convert.ToDouble(GetValueAsString(fieldName), CultureInfo.InvariantCulture);
+            // An empty value gives 0, as in the row-level version. Invariant culture means "1.5"
+            // reads as 1.5 whatever the thread culture.
+            string val = GetValueAsString(fieldName);
+            return string.IsNullOrEmpty(val) ? 0 : Convert.ToDouble(val, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -991,7 +992,7 @@ namespace SBO.DI
                     GC.Collect(); //Quickfix for bug in DI in conjuction with heavy data retrieval
                 }
 
-                if (subTablePropertyMap.Count > 0)
+                if (subTablePropertyMap.Count > 0 && results.Count > 0)
                 {
                     // Runs after all headers are loaded, so one IN query per sub-table covers
                     // every header.
@@ -1033,8 +1034,7 @@ namespace SBO.DI
                         // list long.
                         string resultDictionaryKeys = string.Join(",", results.Keys.Select(x => string.Format("N'{0}'", x.Replace("'", "''"))).ToArray());
 
-                        // An empty results set gives "IN ()", which is not valid SQL and makes the
-                        // constructor throw.
+                        // Only called with headers, so the IN list is never empty.
                         sql.AppendFormat(" WHERE [{0}].[{1}] IN ({2})", prop.Uid, prop.LinesPropertyUidToMatch, resultDictionaryKeys);
 
                         var rs = new B1XmlRecordset(sql);
@@ -1110,8 +1110,8 @@ namespace SBO.DI
                             break;
                         case B1ValueType.IntNumberPrimaryKey:
                         case B1ValueType.IntNumberFreeText:
-                            // Uses the row-level rule through the recordset getter. The recordset
-                            // version has no empty check, so an empty integer column throws here.
+                            // Uses the row-level rule through the recordset getter, so an empty
+                            // integer column gives 0.
                             var valuetGetFromB1Int = rs.GetValueAsInteger(p.PropertyIdentifier.Uid);
                             p.PropertyInfo.SetValue(@object, valuetGetFromB1Int, null);
                             if (headerPropertyUid != null && headerPropertyUid.ToUpperInvariant() == p.PropertyIdentifier.Uid.ToUpperInvariant())

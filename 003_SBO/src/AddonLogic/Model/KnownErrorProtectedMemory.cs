@@ -38,7 +38,7 @@ namespace SBO.AddonLogic.Model
                 var tempFolder = Path.GetTempPath() + "\\SM_OBS_DLL";
                 if (Directory.Exists(tempFolder))
                 {
-                    Directory.Move(tempFolder, tempFolder + "_old_" + DateTime.Now.ToString("yyyyMMdd_mm_ss"));
+                    Directory.Move(tempFolder, tempFolder + "_old_" + DateTime.Now.ToString("yyyyMMdd_HH_mm_ss"));
                 }
             }
             catch (Exception ex)

@@ -27,14 +27,14 @@ namespace SBO.AddonLogic.Model {
             try {
                 var tempFolder = Path.GetTempPath() + "\\SM_OBS_DLL";
                 if (Directory.Exists(tempFolder)) {
-                    Directory.Move(tempFolder, tempFolder + "_old_" + DateTime.Now.ToString("yyyyMMdd_mm_ss"));
+                    Directory.Move(tempFolder, tempFolder + "_old_" + DateTime.Now.ToString("yyyyMMdd_HH_mm_ss"));
                 }
                 // Late versions of B1 uses the temp folder from the windows default windows\temp folder
                 try {
                     // The inner try keeps a failure here from undoing the result of the first
                     // rename that already succeeded.
                     if (Directory.Exists("C:\\Windows\\Temp\\SM_OBS_DLL")) {
-                        Directory.Move("C:\\Windows\\Temp\\SM_OBS_DLL", "C:\\Windows\\Temp\\SM_OBS_DLL_old_" + DateTime.Now.ToString("yyyyMMdd_mm_ss"));
+                        Directory.Move("C:\\Windows\\Temp\\SM_OBS_DLL", "C:\\Windows\\Temp\\SM_OBS_DLL_old_" + DateTime.Now.ToString("yyyyMMdd_HH_mm_ss"));
                     }
                 }
                 catch (Exception ex) {

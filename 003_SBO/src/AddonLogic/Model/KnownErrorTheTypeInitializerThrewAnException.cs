@@ -9,7 +9,7 @@ namespace SBO.AddonLogic.Model {
     internal class KnownErrorTheTypeInitializerThrewAnException : KnownError {
         public KnownErrorTheTypeInitializerThrewAnException() {
             ErrorToLookFor = new List<string>() { "The type initializer for 'SBO.DI.Connection' threw an exception",
-                                                  "De type-initialisatiefunctie voor SBO.DI.Connection heeft een utzondering veroorzaakt" };
+                                                  "De type-initialisatiefunctie voor SBO.DI.Connection heeft een uitzondering veroorzaakt" };
 
             TextToDisplay = AddonData.AddonHumanName + " has encountered a problem in your SAP Business One installation that prevent the add-on from running (The type initializer for 'SBO.DI.Connection' threw an exception). Would you like the add-on to automatically fix this issue?";
             SolutionUrl = "http://www.elderix-it.example/Link/TheTypeInitializerError";
@@ -27,7 +27,7 @@ namespace SBO.AddonLogic.Model {
             try {
                 var tempFolder = System.IO.Path.GetTempPath() + "\\SM_OBS_DLL";
                 if (System.IO.Directory.Exists(tempFolder)) {
-                    System.IO.Directory.Move(tempFolder, tempFolder + "_old_" + System.DateTime.Now.ToString("yyyyMMdd_mm_ss"));
+                    System.IO.Directory.Move(tempFolder, tempFolder + "_old_" + System.DateTime.Now.ToString("yyyyMMdd_HH_mm_ss"));
                 }
             }
             catch (System.Exception ex) {

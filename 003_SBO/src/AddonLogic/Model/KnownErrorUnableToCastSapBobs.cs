@@ -39,10 +39,7 @@ namespace SBO.AddonLogic.Model
                 var tempFolder = Path.GetTempPath() + "\\SM_OBS_DLL";
                 if (Directory.Exists(tempFolder))
                 {
-                    // The suffix uses minutes and seconds but no hour, so two fixes in the same
-                    // minute and second on the same day would pick the same target name, and that
-                    // Move throws.
-                    Directory.Move(tempFolder, tempFolder + "_old_" + DateTime.Now.ToString("yyyyMMdd_mm_ss"));
+                    Directory.Move(tempFolder, tempFolder + "_old_" + DateTime.Now.ToString("yyyyMMdd_HH_mm_ss"));
                 }
             }
             catch (Exception ex)

@@ -69,7 +69,7 @@ namespace SBO.AddonLogic.View
         public static void OpenFormEmbeddedYouTube(string content, ContentType contentType = ContentType.EmbeddedYouTubeVideoMedium)
         {
             OpenForm(content, ContentType.EmbeddedYouTubeVideoMedium, string.Empty, 655,519, BoFormBorderStyle.fbs_Fixed,
-                DefaultWindowPosition.Centered, BoFormStateEnum.fs_Maximized);
+                DefaultWindowPosition.Centered, BoFormStateEnum.fs_Restore);
         }
 
         /// <summary>

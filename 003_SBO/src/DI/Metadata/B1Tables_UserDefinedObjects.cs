@@ -321,8 +321,7 @@ namespace SBO.DI.Metadata
             var existingUdo = GetUdoObject(uid);
             if (existingUdo != null)
             {
-                // The comparison uses the sanitised title, but NeedChanges ignores the name, so a
-                // title change alone never triggers an update.
+                // The comparison uses the sanitised title, as the SDK stores it.
                 bool updateUdo = existingUdo.NeedChanges(RemoveInvalidCharsFromTitleDueToSdkLimitation(name), isDelete, logTable);
 
                 // Runs before UpdateUdo because UpdateUdo replaces entry.Lines with udoLines, and
@@ -401,10 +400,11 @@ namespace SBO.DI.Metadata
                     // check guards against a reload that already contains the new UDO.
                     if (!_cachedUdos.ContainsKey(uid))
                     {
-                        var entry = new UdoEntry(uid, name, type)
+                        var entry = new UdoEntry(uid, sboUdo.Name, type)
                         {
                             CanDelete = isDelete,
-                            CanLog = !string.IsNullOrEmpty(logTable)
+                            CanLog = !string.IsNullOrEmpty(logTable),
+                            LogTable = logTable
                         };
 
                         if (udoLines != null)
@@ -514,9 +514,10 @@ namespace SBO.DI.Metadata
                         //update the UDO
                         if (template.Update() == 0)
                         {
-                            entry.Name = name;
+                            entry.Name = template.Name;
                             entry.CanDelete = canDelete;
                             entry.CanLog = !string.IsNullOrEmpty(logTable);
+                            entry.LogTable = logTable;
                             // The cached lines are replaced with udoLines as given, not
                             // upper-cased, unlike the Add path; a null udoLines leaves the list
                             // empty.
@@ -691,6 +692,9 @@ namespace SBO.DI.Metadata
         [B1Field("CanLog")]
         public bool CanLog { get; set; }
 
+        [B1Field("LogTable")]
+        public string LogTable { get; set; }
+
         [B1Field("TYPE")]
         public BoUDOObjType Type { get; set; }
         #endregion
@@ -727,14 +731,14 @@ namespace SBO.DI.Metadata
         #region Methods
 
         /// <summary>
-        /// Reports a change when the delete flag differs or logging is requested but is currently
-        /// off. Turning logging off, changing the log table or changing the name does not count.
-        /// The Replace result is discarded, so the name has no effect.
+        /// Reports a change when the name (sanitised by the caller), the delete flag, logging or
+        /// the log table differ from the registered ones.
         /// </summary>
         internal bool NeedChanges(string name, bool canDelete, string logTable)
         {
             name.Replace(" ", "_");
-            return CanDelete != canDelete || (!CanLog && !string.IsNullOrEmpty(logTable));
+            return Name != name || CanDelete != canDelete || CanLog == string.IsNullOrEmpty(logTable)
+                || CanLog && !string.Equals(LogTable, logTable, System.StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion

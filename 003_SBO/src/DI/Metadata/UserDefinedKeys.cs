@@ -113,14 +113,13 @@ namespace SBO.DI.Metadata
                     if (!System.Linq.Enumerable.Any(
                         GetAllUserDefinedKeys(),
                         userDefinedField => (
-                            userDefinedField.TableId.EndsWith(tableName.ToUpperInvariant()) &&
+                            MetaDataHelper.RemoveTablePrefix(userDefinedField.TableId) == tableName.ToUpperInvariant() &&
                             userDefinedField.KeyAlias == keyName.ToUpperInvariant()
                         )
                     ))
                     {
                         // TableId is stored without the prefix here, whereas entries read from the
-                        // database may carry one. The EndsWith match in the lookup accepts both
-                        // forms.
+                        // database may carry one. The lookup compares both without it.
                         _cachedUserDefinedKeys.Add(new KeyEntry(tableName.ToUpperInvariant(), keyName.ToUpperInvariant()));
                     }
 
@@ -169,7 +168,7 @@ namespace SBO.DI.Metadata
             return System.Linq.Enumerable.Any(
                 GetAllUserDefinedKeys(),
                 userDefinedField => (
-                    userDefinedField.TableId.EndsWith(tableName.ToUpperInvariant()) &&
+                    MetaDataHelper.RemoveTablePrefix(userDefinedField.TableId) == tableName.ToUpperInvariant() &&
                     userDefinedField.KeyAlias == keyName.ToUpperInvariant()
                 )
             );
@@ -242,9 +241,9 @@ namespace SBO.DI.Metadata
             lock (new object())
             {
                 // Single quotes are doubled so names containing an apostrophe stay inside the SQL
-                // string literal; null becomes an empty string.
+                // string literal; null becomes an empty string. OUKD stores the table with its "@".
                 string id = B1Recordset.GetStringValueFromSQL(
-                    "SELECT KeyId FROM OUKD WHERE TableID = '" + (tableName ?? string.Empty).Replace("'", "''") + "' and KeyName = '" + (keyName ?? string.Empty).Replace("'", "''") + "'",
+                    "SELECT KeyId FROM OUKD WHERE TableName = '@" + (tableName ?? string.Empty).Replace("'", "''") + "' and KeyName = '" + (keyName ?? string.Empty).Replace("'", "''") + "'",
                     QueryParsingOptions.NoParsing
                 );
 
