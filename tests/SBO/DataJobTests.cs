@@ -143,15 +143,15 @@ namespace Tests.SBO
             Assert.Equal(new object[] { "1", true, new DateTime(2024, 1, 31), 5, 2.5, 9 }, new object[] { rs[0].Value, rs.GetValueAsBoolean("u_flag"),
                 rs.GetValueAsDateTime("U_Dt"), rs.GetValueAsInteger("U_Num"), rs.GetValueAsDouble("U_Amt"), rs.GetValueAsB1Time("U_Tm").Hours });
             rs.MoveLast();
-            rs.MovePrevious();
-            Assert.Equal("a2", rs["CODE"].Value);
+            Assert.Equal("a2", rs.GetValueAsString("Code"));
             Assert.Equal(new[] { 5, 7, 0 }, B1XmlRecordset.GetArrayAsIntegers("SELECT U_Num FROM [@BOY_HDR] ORDER BY Code"));
             Assert.Equal("Seven", B1XmlRecordset.GetStringValueFromSQL("SELECT Name FROM [@BOY_HDR] WHERE Code = '7'"));
             var header = B1XmlRecordset.ObjectGenerator<DataHeader>.GetUserTableRecord("1");
             Assert.Equal(new object[] { "One", 2.5m, 2 }, new object[] { header.Name, header.Amount, header.Lines.Count });
-            DataFixture.Sql("CREATE TABLE [@BOY_TXT] (Code TEXT, U_Num TEXT, U_Amt TEXT); INSERT INTO [@BOY_TXT] VALUES ('1', '', '')");
+            DataFixture.Sql("CREATE TABLE [@BOY_TXT] (Code TEXT, U_Num TEXT, U_Amt TEXT); INSERT INTO [@BOY_TXT] VALUES ('1', '', ''), ('2', '1', '12345678901234567.89')");
             var empty = B1XmlRecordset.ObjectGenerator<TextNumbers>.GetUserTableRecord("1");
             Assert.Equal(new object[] { 0, 0m }, new object[] { empty.Number, empty.Amount });
+            Assert.Equal(12345678901234567.89m, B1XmlRecordset.ObjectGenerator<TextNumbers>.GetUserTableRecord("2").Amount);
 #pragma warning restore 618
         }
 

@@ -184,6 +184,26 @@ namespace Tests.SBO
     }
 
     /// <summary>
+    /// Two wrappers of the business partner form (134); each presses GO on another form while the partner form closes.
+    /// </summary>
+    [B1Form("134")]
+    public class RuntimePartnerWrapper : ModuleFormSystemForm
+    {
+        public static string PressOnClose;
+
+        public override void EventItem(B1ItemEvent pVal)
+        {
+            if (pVal.IsFormClosed() && PressOnClose != null)
+                Connection.SboApplication.Forms.Item(PressOnClose).Items.Item("GO").Click();
+        }
+    }
+
+    [B1Form("134")]
+    public class RuntimeSecondPartnerWrapper : RuntimePartnerWrapper
+    {
+    }
+
+    /// <summary>
     /// A form of a UDO whose versions the history window (285) lists.
     /// </summary>
     [B1Form(Type)]

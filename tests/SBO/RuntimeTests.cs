@@ -21,7 +21,7 @@ namespace Tests.SBO
     /// </summary>
     public class RuntimeTests : IDisposable
     {
-        private static readonly string[] OwnFormTypes = { RuntimeForm.Type, RuntimeUdoForm.Type, "RTB_FORM", "139", "133", "285" };
+        private static readonly string[] OwnFormTypes = { RuntimeForm.Type, RuntimeUdoForm.Type, "RTB_FORM", "139", "133", "134", "285" };
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "runtime-" + Guid.NewGuid().ToString("N"));
         private readonly string _oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly string _oldDatabase = Environment.GetEnvironmentVariable("SBO_DI_DATABASE");
@@ -39,6 +39,7 @@ namespace Tests.SBO
         public void Dispose()
         {
             RuntimeForm.VetoPress = false;
+            RuntimePartnerWrapper.PressOnClose = null;
             foreach (var form in B1Form.GetOpenForms().Where(x => OwnFormTypes.Contains(x.TypeEx)).ToList())
                 form.Close();
             App.RaiseAppEvent(BoAppEventTypes.aet_ShutDown);
@@ -184,6 +185,18 @@ namespace Tests.SBO
             Assert.Contains("wrapper " + order.UniqueID + " et_FORM_LOAD 139 after", Lines);
             Assert.NotNull(B1Form.GetFormInstance<RuntimeOrderWrapper>(order.UniqueID));
             Assert.Contains("B1Form attribute", Assert.ThrowsAny<Exception>(() => new RuntimeFormWithoutAttribute()).Message);
+        }
+
+        [Fact]
+        public void S3_ClosedWrappersLeaveTheRegistryWhenTheyRaiseAnItemEventWhileClosing()
+        {
+            RuntimePartnerWrapper.PressOnClose = new RuntimeForm().UniqueID;
+            var partner = App.UserOpensSystemForm("134");
+            var partnerUid = partner.UniqueID;
+            partner.Close();
+            Assert.Equal(2, Lines.Count(x => x == "current form " + RuntimePartnerWrapper.PressOnClose));
+            Assert.Null(B1Form.GetFormInstance<RuntimePartnerWrapper>(partnerUid));
+            Assert.Null(B1Form.GetFormInstance<RuntimeSecondPartnerWrapper>(partnerUid));
         }
 
         [Fact]

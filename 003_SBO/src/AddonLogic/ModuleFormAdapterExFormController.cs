@@ -35,7 +35,6 @@ namespace SBO.AddonLogic
         internal static Dictionary<string, bool> DeadFormTypes;
 
         internal static readonly List<ModuleFormAdapterExWrapper> ModuleForms = new List<ModuleFormAdapterExWrapper>();
-        private static readonly List<ModuleFormAdapterExWrapper> ShouldBeRemoved = new List<ModuleFormAdapterExWrapper>();
 
         private static readonly List<B1FormAttribute> DecoratedUserForms = new List<B1FormAttribute>();
         private static readonly List<KeyValuePair<B1FormAttribute, Type>> DecoratedSystemForms = new List<KeyValuePair<B1FormAttribute, Type>>();
@@ -174,9 +173,9 @@ namespace SBO.AddonLogic
             // event.
             var moduleFormsForThisModuleAdapter = GetModuleFormsForModule(moduleAssembly);
             if (moduleFormsForThisModuleAdapter.Count == 0) return;
-            // ShouldBeRemoved is a static shared buffer; this is not reentrant, and a nested item
-            // event raised from a form handler would clear the outer call's pending removals.
-            ShouldBeRemoved.Clear();
+            // Each call keeps its own pending removals, so a nested item event raised from a form
+            // handler leaves the outer call's removals in place.
+            var shouldBeRemoved = new List<ModuleFormAdapterExWrapper>();
             try
             {
                 // Iterates over copies so handlers that open or close forms can change ModuleForms
@@ -195,7 +194,7 @@ namespace SBO.AddonLogic
                         // The wrapper is removed only after the form has handled the closing event
                         // itself.
                         if (pVal.IsFormClosed())
-                            ShouldBeRemoved.Add(moduleForm);
+                            shouldBeRemoved.Add(moduleForm);
                     }
                 }
             }
@@ -203,7 +202,7 @@ namespace SBO.AddonLogic
             {
                 // Removal happens in finally so a closed form leaves the registry even when a
                 // handler throws; matching is by UniqueId alone, since the loop works on clones.
-                foreach (var remove in ShouldBeRemoved)
+                foreach (var remove in shouldBeRemoved)
                 {
                     var foundForm = ModuleForms.FirstOrDefault(x => x.UniqueId == remove.UniqueId);
                     if (foundForm != null)
@@ -237,7 +236,7 @@ namespace SBO.AddonLogic
             
             var moduleFormsForThisModuleAdapter = GetModuleFormsForModule(sboFunctionAssembly);
             if (moduleFormsForThisModuleAdapter.Count == 0) return;
-            ShouldBeRemoved.Clear();
+            var shouldBeRemoved = new List<ModuleFormAdapterExWrapper>();
             try
             {
                 var copiedModuleFormsForThisAdapter = moduleFormsForThisModuleAdapter.Select(x => x.Clone()).ToList();
@@ -250,13 +249,13 @@ namespace SBO.AddonLogic
                     {
                         moduleForm.Form.EventItem(pVal);
                         if (pVal.IsFormClosed())
-                            ShouldBeRemoved.Add(moduleForm);
+                            shouldBeRemoved.Add(moduleForm);
                     }
                 }
             }
             finally
             {
-                foreach (var remove in ShouldBeRemoved)
+                foreach (var remove in shouldBeRemoved)
                 {
                     var foundForm = ModuleForms.FirstOrDefault(x => x.UniqueId == remove.UniqueId);
                     if (foundForm != null)

@@ -200,9 +200,10 @@ namespace SBO.DI
         /// <returns></returns>
         public decimal GetValueAsDecimal(string fieldName)
         {
-            // The value goes through double first, so decimal precision is limited to the
-            // double's, about 15 to 17 significant digits.
-            return Convert.ToDecimal(GetValueAsDouble(fieldName), CultureInfo.InvariantCulture);
+            // Parsed from the text as a decimal, so no digits are lost through a double. An empty
+            // value gives 0, as in GetValueAsDouble.
+            string val = GetValueAsString(fieldName);
+            return string.IsNullOrEmpty(val) ? 0 : decimal.Parse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -221,8 +222,8 @@ namespace SBO.DI
         {
             get
             {
-                // True both right after MoveLast and on an empty recordset. Reading while this is
-                // true throws.
+                // True past the last row and on an empty recordset. Reading while this is true
+                // throws.
                 return Rows.Count == _counter;
             }
         }
@@ -268,9 +269,8 @@ namespace SBO.DI
 
         public void MoveLast()
         {
-            // Moves one past the last row, which makes EoF true, rather than onto the last row.
-            // Use Rows.Count - 1 to read the last record.
-            _counter = Rows.Count;
+            // Stands on the last row, as B1Recordset.MoveLast does (0 when there are no rows).
+            _counter = Math.Max(Rows.Count - 1, 0);
         }
 
         public static B1XmlRecordset DoQuery(string sql)
@@ -1130,8 +1130,6 @@ namespace SBO.DI
                             }
                             break;
                         case B1ValueType.Decimal:
-                            // The value is read as decimal through double, so precision follows
-                            // the double.
                             var valueGetFromB1Decimal = rs.GetValueAsDecimal(p.PropertyIdentifier.Uid);
                             p.PropertyInfo.SetValue(@object, valueGetFromB1Decimal, null);
                             if (headerPropertyUid != null && headerPropertyUid.ToUpperInvariant() == p.PropertyIdentifier.Uid.ToUpperInvariant())
@@ -1252,7 +1250,7 @@ namespace SBO.DI
 
                 if (!string.IsNullOrEmpty(val))
                 {
-                    // Here an empty value gives 0, unlike the recordset-level getter. Parsing uses
+                    // Here an empty value gives 0, as in the recordset-level getter. Parsing uses
                     // the current culture.
                     return Convert.ToInt32(val);
                 }
@@ -1274,7 +1272,8 @@ namespace SBO.DI
 
             public decimal GetValueAsDecimal(string fieldName)
             {
-                return Convert.ToDecimal(GetValueAsDouble(fieldName), CultureInfo.InvariantCulture);
+                string val = GetValueAsString(fieldName);
+                return string.IsNullOrEmpty(val) ? 0 : decimal.Parse(val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
             }
 
             public B1Time GetValueAsB1Time(string fieldName)
