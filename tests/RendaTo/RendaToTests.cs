@@ -66,7 +66,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void R3_EventlogsListCurrentFirstThenArchivedNewestFirst_FilterLeavesOutUncheckedTypes()
+        public void EventlogsListCurrentFirstThenArchivedNewestFirst_FilterLeavesOutUncheckedTypes()
         {
             var controller = new EventLogController();
             var logs = controller.GetEventlogs(_addon.FolderPath);
@@ -76,7 +76,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void R4_NumberOfDaysAgo_CountsCalendarDays()
+        public void NumberOfDaysAgo_CountsCalendarDays()
         {
             var controller = new OverviewController();
             Assert.Equal("Yesterday (10:00)", controller.NumberOfDaysAgo(DateTime.Today.AddDays(-1).AddHours(10), "10:00"));
@@ -84,7 +84,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void R5_FileOption_CreatedAndDeletedInItsLocationOnly()
+        public void FileOption_CreatedAndDeletedInItsLocationOnly()
         {
             var option = new FileOptionController(FileType.UseAdoNet, _addon.FolderPath, _install);
             option.CreateFile(FileLocation.AddOnFolder);
@@ -99,7 +99,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void R6_DiApiConnectMethod_CurrentUserNumberWinsOverAllUsers()
+        public void DiApiConnectMethod_CurrentUserNumberWinsOverAllUsers()
         {
             var option = new FileOptionController(FileType.DiApiConnectMethod, _addon.FolderPath, _install);
             option.CreateFile(FileLocation.AddOnFolder, ((int)DiApiConnectionMethod.CompanySetApplication).ToString());
@@ -108,7 +108,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void R7_ResetXml_CurrentUserDeletesCacheAndAllUsersWritesTimestamp()
+        public void ResetXml_CurrentUserDeletesCacheAndAllUsersWritesTimestamp()
         {
             var controller = new OverviewController();
             controller.ResetXml(ResetXmlMode.CurrentUser, _addon);
@@ -126,7 +126,7 @@ namespace Tests.RendaTo
         }
 
         [Fact]
-        public void R1_R2_MainForm_OpensWithControlsFilled()
+        public void MainForm_OpensWithControlsFilled()
         {
             new FileOptionController(FileType.UseAdoNet, _addon.FolderPath, _install).CreateFile(FileLocation.UserFolder);
             new FileOptionController(FileType.DiApiConnectMethod, _addon.FolderPath, _install).CreateFile(FileLocation.AddOnFolder, "1");

@@ -16,16 +16,16 @@ namespace RendaTo.Control
         /// Reads one event log XML file. Returns an empty list when the path is blank, the file is
         /// missing, or it can't be deserialized.
         /// </summary>
-        public List<Event> GetEventlog(string folderpath)
+        public List<Event> GetEventlog(string filePath)
         {
             var events = new List<Event>();
-            if (!string.IsNullOrWhiteSpace(folderpath) && File.Exists(folderpath))
+            if (!string.IsNullOrWhiteSpace(filePath) && File.Exists(filePath))
             {
                 Events eventsModel;
                 var serializer = new XmlSerializer(typeof(Events));
                 try
                 {
-                    using (var fileStream = new FileStream(folderpath, FileMode.Open))
+                    using (var fileStream = new FileStream(filePath, FileMode.Open))
                     {
                         eventsModel = (Events) serializer.Deserialize(fileStream);
                     }
@@ -37,7 +37,7 @@ namespace RendaTo.Control
                     if (MessageBox.Show("Unable to read Eventlog, Do you want to check it manually", "Error", MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
                         // Opens the log's folder in Explorer so the file can be inspected by hand.
-                        System.Diagnostics.Process.Start(Path.GetDirectoryName(folderpath));
+                        System.Diagnostics.Process.Start(Path.GetDirectoryName(filePath));
                     }
                 }
             }
@@ -113,11 +113,11 @@ namespace RendaTo.Control
 
                         if (fileName != null)
                         {
-                            MatchCollection numberPlateMatch = regex.Matches(fileName);
+                            MatchCollection timestampMatches = regex.Matches(fileName);
 
                             // Only the first match is used. A stamp that isn't a real date, such
                             // as month 13, fails to parse and the file is skipped.
-                            if (numberPlateMatch.Count > 0 && DateTime.TryParseExact(numberPlateMatch[0].Value, "yyyyMMdd-HHmmss-fff", null, DateTimeStyles.None, out DateTime result))
+                            if (timestampMatches.Count > 0 && DateTime.TryParseExact(timestampMatches[0].Value, "yyyyMMdd-HHmmss-fff", null, DateTimeStyles.None, out DateTime result))
                             {
                                 avaliableEventLogs.Add(new AvaliableEventLogs(fileName, filePath, result));
                             }

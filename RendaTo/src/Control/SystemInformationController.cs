@@ -13,25 +13,23 @@ namespace RendaTo.Control
         /// </summary>
         public string GetAddonLocation(string addonName)
         {        
-            string addonLocation = $@"SOFTWARE\WOW6432Node\SAP\Addon\{addonName}";
-            GetLocation(addonLocation, out var location);
+            string addonKeyPath = $@"SOFTWARE\WOW6432Node\SAP\Addon\{addonName}";
+            GetLocation(addonKeyPath, out var location);
             return location;
         }
 
-        private bool GetLocation(string key, out string addonLocation1)
+        private bool GetLocation(string key, out string addonLocation)
         {
             using (RegistryKey addonKey = Registry.LocalMachine.OpenSubKey(key))
             {
                 if (addonKey != null)
                 {
-                    var addonLocationValue = addonKey.GetValue(@"InstallPath").ToString();
-
-                    addonLocation1 = addonLocationValue;
+                    addonLocation = addonKey.GetValue(@"InstallPath").ToString();
                     return true;
                 }
             }
 
-            addonLocation1 = string.Empty;
+            addonLocation = string.Empty;
             return false;
         }
 
