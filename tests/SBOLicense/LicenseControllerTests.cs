@@ -15,7 +15,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void L1_DecryptLicenseData_EmptyDataIsNotValidAndDataThatIsNoXmlIsInvalidStructure()
+        public void DecryptLicenseData_EmptyDataIsNotValidAndDataThatIsNoXmlIsInvalidStructure()
         {
             List<string> warnings;
             License license = Decrypt(string.Empty, out warnings);
@@ -31,7 +31,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void L2_ValidateLicense_ExpiredWindow_IsLicenseExpiredWithFormattedReason()
+        public void ValidateLicense_ExpiredWindow_IsLicenseExpiredWithFormattedReason()
         {
             // A result the library itself creates: its window is never set, so it lies in the past.
             License license = LicenseController.CreateNotValidLicense("start");
@@ -42,7 +42,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void L3_ComponentStatus_FollowsValidationAndExpiry()
+        public void ComponentStatus_FollowsValidationAndExpiry()
         {
             License license = LicenseController.CreateNotValidLicense("start");
             LicenseComponent component = new LicenseComponent();
@@ -58,7 +58,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void L4_SpecialResults_CarryTheirStatusAndReason()
+        public void SpecialResults_CarryTheirStatusAndReason()
         {
             Assert.Equal(SboLicenseStatus.LicenseDoesNotExist, LicenseController.CreateLicenseDoesNotExistLicense("none").Status);
             Assert.Equal("late", LicenseController.CreateTimeoutLicense("late").InvalidReasonText);
@@ -74,7 +74,7 @@ namespace Tests.SBOLicense
         }
 
         [Fact]
-        public void L5_GetActivateComponentRequest_BuildsThePostAddress()
+        public void GetActivateComponentRequest_BuildsThePostAddress()
         {
             HttpWebRequest request = LicenseController.GetActivateComponentRequest("P", "C", "K", null);
             Assert.EndsWith("/activatecomponent/P/C/K/POST", request.RequestUri.AbsoluteUri);

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using License = SBOLicense.License;
-using SboLicenseStatus = global::SBOLicense.SboLicenseStatus;
-
 namespace SBOLicense
 {
     /// <summary>

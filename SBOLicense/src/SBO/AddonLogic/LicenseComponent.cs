@@ -1,7 +1,5 @@
 using System;
 
-using LicenseComponent = SBO.AddonLogic.LicenseComponent;
-
 namespace SBO.AddonLogic
 {
     /// <summary>
