@@ -52,7 +52,7 @@ namespace Tests.SBO
     }
 
     /// <summary>
-    /// D12: T-SQL through the HANA translator in each cache mode; ISNULL exists only after translation (IFNULL).
+    /// T-SQL through the HANA translator in each cache mode; ISNULL exists only after translation (IFNULL).
     /// </summary>
     public class DataHanaTests : IClassFixture<DataHanaFixture>
     {
@@ -64,7 +64,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D12_SqlIsTranslatedWithoutStoringInModeNoneAndNoParsingSqlIsSentAsWritten()
+        public void SqlIsTranslatedWithoutStoringInModeNoneAndNoParsingSqlIsSentAsWritten()
         {
             const string tsql = "SELECT ISNULL(NULL, 1) AS NoneMode";
             B1Recordset.QueryCacheOptionsHana = B1RecordsetHanaQueryCacheOptions.None;

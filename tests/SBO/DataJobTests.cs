@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The data jobs D1-D11 from their public entries on the SQLite company of the fixture.
+    /// The data jobs from their public entries on the SQLite company of the fixture.
     /// </summary>
     public class DataJobTests : IClassFixture<DataFixture>
     {
@@ -26,7 +26,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D1_RecordsetNavigatesReadsTypedValuesAndExports()
+        public void RecordsetNavigatesReadsTypedValuesAndExports()
         {
             var rs = new B1Recordset("SELECT Code, Name, U_Flag, U_Dt, U_Num, U_Amt, U_Tm FROM [@BOY_HDR] ORDER BY Code");
             Assert.Equal(new[] { 3, 7 }, new[] { rs.RecordCount, rs.FieldsCount });
@@ -66,7 +66,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D2_RowsStepsOncePerRow()
+        public void RowsStepsOncePerRow()
         {
             var rs = new B1Recordset("SELECT Code FROM [@BOY_HDR] ORDER BY Code");
             Assert.Equal(new[] { "1", "7", "a2" }, rs.Rows.Select(x => x.GetValueAsString("Code")).ToArray());
@@ -80,7 +80,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D3_ObjectGeneratorMapsRowsToObjectsWithLines()
+        public void ObjectGeneratorMapsRowsToObjectsWithLines()
         {
             var all = B1Recordset.ObjectGenerator<DataHeader>.GetRecords().OrderBy(x => x.Code).ToList();
             Assert.Equal(new[] { "1", "7", "a2" }, all.Select(x => x.Code));
@@ -106,7 +106,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D4_NextAutoCode()
+        public void NextAutoCode()
         {
             Assert.Equal(8, B1Recordset.GetNextAutoCode("[@BOY_HDR]"));
             Assert.Equal("00000008", B1Recordset.GetNextAutoCodeWithLeadingZeroes("[@BOY_HDR]"));
@@ -119,7 +119,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D5_ListsAndBrowsers()
+        public void ListsAndBrowsers()
         {
             DataFixture.Sql("INSERT INTO OWHS VALUES ('01', 'Main'), ('02', 'Side')");
             DataFixture.Sql("INSERT INTO OCRD (CardCode, CardName, CardType) VALUES ('C9', 'Customer', 'C'), ('S9', 'Supplier', 'S')");
@@ -135,7 +135,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D6_XmlRecordset()
+        public void XmlRecordset()
         {
 #pragma warning disable 618
             var rs = new B1XmlRecordset("SELECT Code, U_Flag, U_Dt, U_Num, U_Amt, U_Tm FROM [@BOY_HDR] ORDER BY Code");
@@ -156,7 +156,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D7_UserDefinedObjects()
+        public void UserDefinedObjects()
         {
             DataFixture.Sql("INSERT INTO OUTB VALUES ('BOY_MDT', 'md', 1), ('BOY_DOCT', 'doc', 3)");
             bool changes = false;
@@ -190,7 +190,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D8_UserDefinedKeys()
+        public void UserDefinedKeys()
         {
             bool changes = false;
             UserDefinedKeys.Add("BOY_K1", "@BOY_HDR", new List<string> { "U_Num", "U_Flag" }, true, ref changes);
@@ -210,7 +210,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D9_Addresses()
+        public void Addresses()
         {
             DataFixture.Sql("INSERT INTO OCRY VALUES ('DK', 'Denmark', 1), ('US', 'USA', 2)");
             DataFixture.Sql("INSERT INTO OADF VALUES (1, 'DK', '$1 $T$N$3 $2$N$6[UD]'), (2, 'US', '$1$N$2, $5[D] $3$N$6[D]')");
@@ -235,7 +235,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D10_UiItemToDatabaseField()
+        public void UiItemToDatabaseField()
         {
             var field = UiItemToDatabaseFieldMapper.GetDatabaseFieldInformationFromUi("139", "4");
             Assert.Equal("ORDR.CardCode", field.TableName + "." + field.FieldName);
@@ -245,7 +245,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void D11_ConnectionStrings()
+        public void ConnectionStrings()
         {
             Assert.Equal("Data Source=srv;Initial Catalog=DEMO;User Id=sa;Password=pw;",
                 new DatabaseInformation("sa", "pw", "srv", "DEMO", BoDataServerTypes.dst_MSSQL2016).GetConnectionString());

@@ -16,7 +16,7 @@ using Addon = SBO.AddonLogic.Addon;
 namespace Tests.SBO
 {
     /// <summary>
-    /// E1-E7 and the known-error rules, as a user meets them on the stand-ins; the log is read back by RendaTo.
+    /// The error, log, help and view jobs and the known-error rules, as a user meets them on the stand-ins; the log is read back by RendaTo.
     /// </summary>
     public class ErrorTests : IClassFixture<ErrorFixture>, IDisposable
     {
@@ -67,7 +67,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E1_KnownErrorPromptYesRunsTheFixAndNoOrUnknownOpensTheDetailedError()
+        public void KnownErrorPromptYesRunsTheFixAndNoOrUnknownOpensTheDetailedError()
         {
             var cached = Path.Combine(_fixture.Data.GetUserCachedDataFolder(), "STALE_3.xml");
             File.WriteAllText(cached, "<Application/>");
@@ -93,7 +93,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E2_SqlErrorFormShowsTheSqlAndTheDatabaseError()
+        public void SqlErrorFormShowsTheSqlAndTheDatabaseError()
         {
             SqlErrorForm.OpenForm("SELECT * FROM NOPE");
             var form = B1Form.GetFirstFormOfType(SqlErrorForm.FormType);
@@ -111,7 +111,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E3_RendaToShowsTheLoggedErrorsAndWarnings()
+        public void RendaToShowsTheLoggedErrorsAndWarnings()
         {
             Log.WriteDefaultLogEntry("Started");
             RaiseThroughForm(new DivideByZeroException("Broken total"));
@@ -148,7 +148,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E4_HelpMenuAndHelpPopupOpenTheModuleHelpAtTheFormsTopic()
+        public void HelpMenuAndHelpPopupOpenTheModuleHelpAtTheFormsTopic()
         {
             var parent = new ErrorTestForm();
             ErrorTestForm.HelpTopic = "orders";
@@ -187,7 +187,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E5_WebBrowserFormHostsTheBrowserForEachContentType()
+        public void WebBrowserFormHostsTheBrowserForEachContentType()
         {
             foreach (ContentType type in Enum.GetValues(typeof(ContentType)))
             {
@@ -218,7 +218,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E6_RemoteAccessDialogLoadsAndSavesTheEmployeesAccess()
+        public void RemoteAccessDialogLoadsAndSavesTheEmployeesAccess()
         {
             var employee = App.UserOpensSystemForm("60100");
             ((EditText)employee.Items.Add("33", BoFormItemTypes.it_EDIT).Specific).Value = "";
@@ -265,7 +265,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void E7_FormSpyComparerMarksTheDifferentUserDataSources()
+        public void FormSpyComparerMarksTheDifferentUserDataSources()
         {
             var forms = new[] { "x", "y" }.Select(v =>
             {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The form jobs U1-U11, each through B1Form's public members on the UI stand-in.
+    /// The form jobs, each through B1Form's public members on the UI stand-in.
     /// </summary>
     public class FormJobTests : FormTestBase
     {
@@ -23,7 +23,7 @@ namespace Tests.SBO
         private static Application App { get { return Connection.SboApplication; } }
 
         [Fact]
-        public void U1_CreatesFormsWithItemsBoundToUserDataSources()
+        public void CreatesFormsWithItemsBoundToUserDataSources()
         {
             B1Form form = NewForm("BOY_FT1", true);
             form.UserDatasources.Add("UD_NAME", BoDataType.dt_SHORT_TEXT, 50);
@@ -55,7 +55,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U2_FindsIteratesAndClosesOpenForms()
+        public void FindsIteratesAndClosesOpenForms()
         {
             B1Form a1 = new B1Form("A1", "BOY_FT2", BoFormBorderStyle.fbs_Sizable, 300, 200, false);
             B1Form a2 = new B1Form("A2", "BOY_FT2", BoFormBorderStyle.fbs_Sizable, 300, 200, false);
@@ -87,7 +87,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U3_SetsPropertiesAndModes()
+        public void SetsPropertiesAndModes()
         {
             B1Form form = NewForm("BOY_FT3", false, "BOY_FT3OBJ");
             form.Title = "Props";
@@ -118,7 +118,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U4_PlacesLabelsAndFieldsInTwoLinkedColumns()
+        public void PlacesLabelsAndFieldsInTwoLinkedColumns()
         {
             B1Form form = NewForm("BOY_FT4");
             form.StaticTexts.Add("L_1", "One", 80).InnerItem.FromPane = 2;
@@ -135,7 +135,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U5_MassChangesVisibilityEnabledStatusAndTabOrder()
+        public void MassChangesVisibilityEnabledStatusAndTabOrder()
         {
             B1Form form = NewForm("BOY_FT5");
             form.EditTexts.Add("E_1", "");
@@ -158,7 +158,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U6_SavesTheLayoutAndLoadsItBackFromTheUserCache()
+        public void SavesTheLayoutAndLoadsItBackFromTheUserCache()
         {
             B1Form form = NewForm("BOY_FT6", true);
             form.UserDatasources.Add("UD_1", BoDataType.dt_SHORT_TEXT, 20);
@@ -181,7 +181,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U7_ShowsTheLoadingLabelUntilTheDesignEnds()
+        public void ShowsTheLoadingLabelUntilTheDesignEnds()
         {
             B1Form form = NewForm("BOY_FT7");
             var label = form.StaticTexts["BOY_00_BDN"];
@@ -197,7 +197,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U8_OpensAnObjectThroughTheUniversalLinkButton()
+        public void OpensAnObjectThroughTheUniversalLinkButton()
         {
             B1Form form = NewForm("BOY_FT8");
             Assert.ThrowsAny<System.Exception>(() => form.ActivateUniversalLinkButton("17", "1"));
@@ -212,7 +212,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U9_MirrorsItemsForHebrewAndAddsTheEnvironmentToTheTitle()
+        public void MirrorsItemsForHebrewAndAddsTheEnvironmentToTheTitle()
         {
             B1Form form = NewForm("BOY_FT9");
             form.AddEnviromentInformationToTitle();
@@ -236,7 +236,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U10_FindsWidgetFormsAndSidebars()
+        public void FindsWidgetFormsAndSidebars()
         {
             B1Form plain = NewForm("BOY_FT10");
             B1Form widget = NewForm("BOY_FT10W");
@@ -263,7 +263,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void U11_PutsTheNextNumberIntoTheBrowseByField()
+        public void PutsTheNextNumberIntoTheBrowseByField()
         {
             B1Form form = NewForm("BOY_FT11", false, "BOY_FT11OBJ");
             Assert.Throws<SetNextAutoNumberNoBrowseByException>(() => form.SetNextAutoNumber());

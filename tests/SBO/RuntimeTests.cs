@@ -75,7 +75,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S1_StartConnectsAndRunsTheSetupHooksInOrder()
+        public void StartConnectsAndRunsTheSetupHooksInOrder()
         {
             Assert.True(_started);
             Assert.True(_data.ConnectedToUi && _data.ConnectedToDi);
@@ -90,7 +90,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S1_AnotherVersionUpgradesTheModulesOnceAndIsKeptPerCompany()
+        public void AnotherVersionUpgradesTheModulesOnceAndIsKeptPerCompany()
         {
             var newer = new AddonData("Runtime test", "RuntimeTest", new Version(1, 3, 0));
             Assert.True(Addon.Start("runtime-test", newer, new RuntimeModuleA(newer)));
@@ -112,7 +112,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S2_ItemEventsReachOnlyTheModulesWhoseFilterCoversThem_BeforeAndAfter()
+        public void ItemEventsReachOnlyTheModulesWhoseFilterCoversThem_BeforeAndAfter()
         {
             var order = OpenSystemFormWithButton("139");
             var quotation = OpenSystemFormWithButton("133");
@@ -127,7 +127,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S2_ModuleFormsGetTheEventsOfTheirOwnAssemblyAndTheirCurrentForm()
+        public void ModuleFormsGetTheEventsOfTheirOwnAssemblyAndTheirCurrentForm()
         {
             var form = new RuntimeForm();
             var formB = RuntimeModuleB.OpenForm();
@@ -141,7 +141,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S2_BubbleEventFalseBeforeTheActionStopsTheAfterHandlers()
+        public void BubbleEventFalseBeforeTheActionStopsTheAfterHandlers()
         {
             var form = new RuntimeForm();
             RuntimeForm.VetoPress = true;
@@ -151,7 +151,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S2_RightClickPrintReportDataProgressBarAndWidgetEventsReachTheModuleAndItsForms()
+        public void RightClickPrintReportDataProgressBarAndWidgetEventsReachTheModuleAndItsForms()
         {
             var form = new RuntimeForm();
             RuntimeLog.Lines.Clear();
@@ -170,7 +170,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S3_ExtendedFormsAreRegisteredCachedPerLanguageRemovedOnCloseAndSystemFormsWrapped()
+        public void ExtendedFormsAreRegisteredCachedPerLanguageRemovedOnCloseAndSystemFormsWrapped()
         {
             var first = new RuntimeForm();
             Assert.Same(first, B1Form.GetFormInstance<RuntimeForm>(first.UniqueID));
@@ -188,7 +188,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S3_ClosedWrappersLeaveTheRegistryWhenTheyRaiseAnItemEventWhileClosing()
+        public void ClosedWrappersLeaveTheRegistryWhenTheyRaiseAnItemEventWhileClosing()
         {
             RuntimePartnerWrapper.PressOnClose = new RuntimeForm().UniqueID;
             var partner = App.UserOpensSystemForm("134");
@@ -200,7 +200,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S4_AnchoredItemsFollowAResize()
+        public void AnchoredItemsFollowAResize()
         {
             var form = new RuntimeForm();
             App.Forms.Item(form.UniqueID).Resize(500, 350);
@@ -215,7 +215,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S5_HostedControlFillsTheFormAndIsDisposedOnClose()
+        public void HostedControlFillsTheFormAndIsDisposedOnClose()
         {
             var form = new RuntimeForm();
             var control = form.DotNetUserControls.Add(() => new UserControl(), new DockedPlacement());
@@ -230,7 +230,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S6_DoubleClickInTheHistoryWindowOpensTheRecordVersion()
+        public void DoubleClickInTheHistoryWindowOpensTheRecordVersion()
         {
             new B1Recordset("INSERT INTO OUDO (Code, Name, TYPE, TableName, LogTable) VALUES ('RT_UDO', 'Runtime UDO', '1', 'RT_UDO', 'ART_UDO')");
             new B1Recordset("CREATE TABLE [@RT_UDO] (Code TEXT, Name TEXT, U_Text TEXT)");
@@ -256,7 +256,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S7_ARestartMarksOpenFormsDeadAndReloadRunsTheAction()
+        public void ARestartMarksOpenFormsDeadAndReloadRunsTheAction()
         {
             var form = new RuntimeForm();
             Assert.True(Start());
@@ -267,7 +267,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S8_PermissionTreeIsRegisteredOnceWithTheDefaultAccessOfEveryUser()
+        public void PermissionTreeIsRegisteredOnceWithTheDefaultAccessOfEveryUser()
         {
             Environment.SetEnvironmentVariable("SBO_DI_DATABASE", Path.Combine(_folder, "users.sqlite"));
             var company = new SAPbobsCOM.Company();
@@ -285,7 +285,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void S9_HebrewMirrorsFormsAndCachesThemApart_ALanguageChangeRerunsTheLanguageSetup()
+        public void HebrewMirrorsFormsAndCachesThemApart_ALanguageChangeRerunsTheLanguageSetup()
         {
             App.Language = BoLanguages.ln_Hebrew;
             try
