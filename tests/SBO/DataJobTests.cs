@@ -106,7 +106,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void NextAutoCode()
+        public void NextAutoCodeFollowsTheHighestNumericCode()
         {
             Assert.Equal(8, B1Recordset.GetNextAutoCode("[@BOY_HDR]"));
             Assert.Equal("00000008", B1Recordset.GetNextAutoCodeWithLeadingZeroes("[@BOY_HDR]"));
@@ -119,7 +119,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void ListsAndBrowsers()
+        public void ListsAndBrowsersReadWarehousesAndBusinessPartners()
         {
             DataFixture.Sql("INSERT INTO OWHS VALUES ('01', 'Main'), ('02', 'Side')");
             DataFixture.Sql("INSERT INTO OCRD (CardCode, CardName, CardType) VALUES ('C9', 'Customer', 'C'), ('S9', 'Supplier', 'S')");
@@ -135,7 +135,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void XmlRecordset()
+        public void XmlRecordsetReadsTypedValuesAndMapsObjects()
         {
 #pragma warning disable 618
             var rs = new B1XmlRecordset("SELECT Code, U_Flag, U_Dt, U_Num, U_Amt, U_Tm FROM [@BOY_HDR] ORDER BY Code");
@@ -156,7 +156,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void UserDefinedObjects()
+        public void UserDefinedObjectsAreAddedChangedAndRemoved()
         {
             DataFixture.Sql("INSERT INTO OUTB VALUES ('BOY_MDT', 'md', 1), ('BOY_DOCT', 'doc', 3)");
             bool changes = false;
@@ -190,7 +190,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void UserDefinedKeys()
+        public void UserDefinedKeysAreAddedEnforcedAndRemoved()
         {
             bool changes = false;
             UserDefinedKeys.Add("BOY_K1", "@BOY_HDR", new List<string> { "U_Num", "U_Flag" }, true, ref changes);
@@ -210,7 +210,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void Addresses()
+        public void AddressesAreFormattedAndSplitByTheCountryFormat()
         {
             DataFixture.Sql("INSERT INTO OCRY VALUES ('DK', 'Denmark', 1), ('US', 'USA', 2)");
             DataFixture.Sql("INSERT INTO OADF VALUES (1, 'DK', '$1 $T$N$3 $2$N$6[UD]'), (2, 'US', '$1$N$2, $5[D] $3$N$6[D]')");
@@ -235,7 +235,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void UiItemToDatabaseField()
+        public void UiItemsMapToTheirDatabaseFields()
         {
             var field = UiItemToDatabaseFieldMapper.GetDatabaseFieldInformationFromUi("139", "4");
             Assert.Equal("ORDR.CardCode", field.TableName + "." + field.FieldName);
@@ -245,7 +245,7 @@ namespace Tests.SBO
         }
 
         [Fact]
-        public void ConnectionStrings()
+        public void ConnectionStringsForMssqlAndHana()
         {
             Assert.Equal("Data Source=srv;Initial Catalog=DEMO;User Id=sa;Password=pw;",
                 new DatabaseInformation("sa", "pw", "srv", "DEMO", BoDataServerTypes.dst_MSSQL2016).GetConnectionString());
