@@ -360,10 +360,10 @@ namespace SBO.DI
                         int i = 0;
                         // The first column's Field is fetched once and reused; its Value follows
                         // the cursor as MoveNext advances.
-                        Field value = rs[0];
+                        Field firstField = rs[0];
                         while (!rs.EoF)
                         {
-                            retVal[i] = value.Value;
+                            retVal[i] = firstField.Value;
                             rs.MoveNext();
                             i++;
                         }
@@ -582,9 +582,7 @@ namespace SBO.DI
             {
                 get
                 {
-                    var _strSQL = "SELECT empId FROM OHEM";
-                    var retVal = DoQuery(_strSQL);
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT empId FROM OHEM").InnerRecordset;
                 }
             }
 
@@ -592,9 +590,7 @@ namespace SBO.DI
             {
                 get
                 {
-                    var _strSQL = "SELECT ItmsGrpCod FROM OITB";
-                    var retVal = DoQuery(_strSQL);
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT ItmsGrpCod FROM OITB").InnerRecordset;
                 }
             }
 
@@ -602,9 +598,7 @@ namespace SBO.DI
             {
                 get
                 {
-                    var _strSQL = "SELECT GroupNum FROM OCTG";
-                    var retVal = DoQuery(_strSQL);
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT GroupNum FROM OCTG").InnerRecordset;
                 }
             }
 
@@ -620,23 +614,20 @@ namespace SBO.DI
             {
                 get
                 {
-                    var retVal = DoQuery("SELECT CardCode, CardName, CardType FROM OCRD");
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT CardCode, CardName, CardType FROM OCRD").InnerRecordset;
                 }
             }
 
-            public static Recordset GetBusinessPartners(BoCardTypes fpType)
+            public static Recordset GetBusinessPartners(BoCardTypes cardType)
             {
-                return new SBO.DataAccess.DI.B1BOB().GetBpList(fpType).InnerRecordset;
+                return new SBO.DataAccess.DI.B1BOB().GetBpList(cardType).InnerRecordset;
             }
 
             public static Recordset GlAccounts
             {
                 get
                 {
-                    var _strSQL = "SELECT AcctCode FROM OACT";
-                    var retVal = DoQuery(_strSQL);
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT AcctCode FROM OACT").InnerRecordset;
                 }
             }
 
@@ -652,9 +643,7 @@ namespace SBO.DI
             {
                 get
                 {
-                    var _strSQL = "SELECT ListNum FROM OPLN";
-                    var retVal = DoQuery(_strSQL);
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT ListNum FROM OPLN").InnerRecordset;
                 }
             }
 
@@ -662,9 +651,7 @@ namespace SBO.DI
             {
                 get
                 {
-                    var _strSQL = "SELECT CategoryId FROM OQCN";
-                    var retVal = DoQuery(_strSQL);
-                    return retVal.InnerRecordset;
+                    return DoQuery("SELECT CategoryId FROM OQCN").InnerRecordset;
                 }
             }
         }
@@ -1138,22 +1125,22 @@ namespace SBO.DI
             private static List<T> GetUserTableRecords(string whereCondition = null, List<B1RecordsetCommandParameter> parameters = null)
             {
                 var mappedResult = new Dictionary<string, object>();
-                T theType = new T();
+                T instance = new T();
 
-                if (theType == null)
+                if (instance == null)
                 {
                     throw new Exception("T does not have the correct interface implementation");
                 }
 
                 var classIdentifierInformation =
-                    ObjectGeneratorHelper.GetInformationFromClassAttribute(theType.GetType(),
+                    ObjectGeneratorHelper.GetInformationFromClassAttribute(instance.GetType(),
                         B1ClassIdentifierType.B1);
 
-                var fieldPropertyMap = ObjectGeneratorHelper.GetB1PropertyIdentiferMap(theType.GetType(),
+                var fieldPropertyMap = ObjectGeneratorHelper.GetB1PropertyIdentiferMap(instance.GetType(),
                     B1PropertyIdentifierType.Field);
 
-                var subTablePropertyMap = ObjectGeneratorHelper.GetB1PropertySubTableMap(theType.GetType());
-                var subObjectPropertyMap = ObjectGeneratorHelper.GetB1PropertySubObjectMap(theType.GetType());
+                var subTablePropertyMap = ObjectGeneratorHelper.GetB1PropertySubTableMap(instance.GetType());
+                var subObjectPropertyMap = ObjectGeneratorHelper.GetB1PropertySubObjectMap(instance.GetType());
 
                 // Without field or sub-object properties no header query runs, so mappedResult
                 // stays empty and no lines are loaded either.
@@ -1200,18 +1187,18 @@ namespace SBO.DI
             public static List<T> GetRecordsFromQuery(string sql)
             {
                 var mappedResult = new Dictionary<string, object>();
-                T theType = new T();
+                T instance = new T();
 
-                if (theType == null)
+                if (instance == null)
                 {
                     throw new Exception("T does not have the correct interface implementation");
                 }
                 
-                var fieldPropertyMap = ObjectGeneratorHelper.GetB1PropertyIdentiferMap(theType.GetType(),
+                var fieldPropertyMap = ObjectGeneratorHelper.GetB1PropertyIdentiferMap(instance.GetType(),
                     B1PropertyIdentifierType.Field);
 
-                var subTablePropertyMap = ObjectGeneratorHelper.GetB1PropertySubTableMap(theType.GetType());
-                var subObjectPropertyMap = ObjectGeneratorHelper.GetB1PropertySubObjectMap(theType.GetType());
+                var subTablePropertyMap = ObjectGeneratorHelper.GetB1PropertySubTableMap(instance.GetType());
+                var subObjectPropertyMap = ObjectGeneratorHelper.GetB1PropertySubObjectMap(instance.GetType());
 
                 if (fieldPropertyMap.Count > 0 || subObjectPropertyMap.Count > 0)
                 {

@@ -49,7 +49,7 @@ namespace SBO.UI
         private string _cachedUniqueId;
         private bool _firstTryActivateUniversalFunction = true;
         private int _wantedHeight;
-        private bool? _isWidgetItem;
+        private bool? _cachedIsWidgetForm;
         private static List<string> _formsThatAreNotWidgetForms;
 
         #region Constructors
@@ -800,14 +800,14 @@ namespace SBO.UI
             }
 
             // A form with an object type is auto managed by the client. Any other form is limited
-            // to SupportedModes 1.
+            // to the OK mode.
             if (!String.IsNullOrEmpty(objectType))
             {
                 newForm.AutoManaged = true;
             }
             else
             {
-                newForm.SupportedModes = 1;
+                newForm.SupportedModes = (int)BoAutoFormMode.afm_Ok;
             }
 
             // Visibility is set last, after the title and size, and the wrapper takes the form
@@ -1421,7 +1421,7 @@ namespace SBO.UI
                         // The top comes from maxHeight, not from that item, so a tall item
                         // elsewhere in the row still pushes the next row down.
                         item.Left = items[i - numberOfColumns].Left;
-                        item.Top = maxHeight + 1;
+                        item.Top = maxHeight + DefaultVerticalSpacing;
                     }
                     else
                     {
@@ -1479,7 +1479,7 @@ namespace SBO.UI
                     if (i % numberOfColumns == 0)
                     {
                         item.Left = Items[itemsUids[i - numberOfColumns]].Left;
-                        item.Top = maxHeight + 1;
+                        item.Top = maxHeight + DefaultVerticalSpacing;
                     }
                     else
                     {
@@ -2399,20 +2399,20 @@ namespace SBO.UI
         /// </returns>
         public static string[] GetOpenFormsUIDs()
         {
-            List<string> returnForms = new List<string>();
+            List<string> formUids = new List<string>();
 
             Forms sboForms = Connection.SboApplication.Forms;
             for (int i = 0; i < sboForms.Count; i++)
             {
                 Form innerForm = sboForms.Item(i);
-                returnForms.Add(innerForm.UniqueID);
+                formUids.Add(innerForm.UniqueID);
             }
 
-            string[] strForms = new string[returnForms.Count];
+            string[] strForms = new string[formUids.Count];
 
-            for (int i = 0; i < returnForms.Count; i++)
+            for (int i = 0; i < formUids.Count; i++)
             {
-                strForms[i] = returnForms[i];
+                strForms[i] = formUids[i];
             }
 
             return strForms;
@@ -2577,19 +2577,19 @@ namespace SBO.UI
                 return wantedFormUid;
             }
             bool wereGood = false;
-            int numberstring = 0;
+            int suffix = 0;
             while (!wereGood)
             {
                 // The suffix starts at 0. For example, if "frm" is open the candidate becomes
                 // "frm0", then "frm1", and so on until a uid is free.
-                if (!IsFormOpen(wantedFormUid + numberstring, false))
+                if (!IsFormOpen(wantedFormUid + suffix, false))
                 {
-                    wantedFormUid = wantedFormUid + numberstring;
+                    wantedFormUid = wantedFormUid + suffix;
                     wereGood = true;
                 }
                 else
                 {
-                    numberstring++;
+                    suffix++;
                 }
             }
             return wantedFormUid;
@@ -2973,7 +2973,7 @@ namespace SBO.UI
         {
             get
             {
-                if (_isWidgetItem.HasValue) return _isWidgetItem.Value;
+                if (_cachedIsWidgetForm.HasValue) return _cachedIsWidgetForm.Value;
 
                 try
                 {
@@ -2992,7 +2992,7 @@ namespace SBO.UI
                     // Only the presence of this item matters. The lookup throws when it is
                     // missing, which sends control to the catch.
                     var foundItem = Items["PWC_SYS_ABOUT_ITM"];
-                    _isWidgetItem = true;
+                    _cachedIsWidgetForm = true;
                     return true;
                 }
                 catch
@@ -3002,7 +3002,7 @@ namespace SBO.UI
                         _formsThatAreNotWidgetForms.Add(TypeEx);
                     }
 
-                    _isWidgetItem = false;
+                    _cachedIsWidgetForm = false;
                     return false;
                 }
             }

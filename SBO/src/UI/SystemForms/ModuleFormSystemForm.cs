@@ -8,7 +8,7 @@ namespace SBO.UI.SystemForms
     /// </summary>
     public abstract class ModuleFormSystemForm : ModuleFormAdapterEx
     {
-        protected ModuleFormSystemForm() : base((string)null)
+        protected ModuleFormSystemForm() : base(null)
         {
         }
 
