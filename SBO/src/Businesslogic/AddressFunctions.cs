@@ -212,18 +212,18 @@ namespace SBO.Businesslogic
                 // Integer values for the index into the string
                 int sIndex = 0;
 
-                for (int countieMcCountface = 0; countieMcCountface < format_arr.Length; countieMcCountface++)
+                for (int tokenIndex = 0; tokenIndex < format_arr.Length; tokenIndex++)
                 {
                     // Lets Trim the string and grab the First character
                     //	trim, because EDI-import may contain eg. ' 1[*]'
-                    string ss = format_arr[countieMcCountface].Trim().Substring(0, 1);
+                    string tokenCode = format_arr[tokenIndex].Trim().Substring(0, 1);
                     // Determine who is who
-                    switch (ss)
+                    switch (tokenCode)
                     {
                         // If street
                         case StreetCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 // The final token takes the whole remainder, so any trailing text
                                 // lands in this part.
@@ -232,7 +232,7 @@ namespace SBO.Businesslogic
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     // The index stops on the "\r", and the following "$N" token
                                     // steps past it.
@@ -255,14 +255,14 @@ namespace SBO.Businesslogic
                         // If streetNo
                         case StreetNoCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 _streetNo = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     _streetNo = address.Substring(sIndex, tIndex - (sIndex));
@@ -279,14 +279,14 @@ namespace SBO.Businesslogic
                         // If city
                         case CityCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 _city = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     _city = address.Substring(sIndex, tIndex - (sIndex));
@@ -303,14 +303,14 @@ namespace SBO.Businesslogic
                         // If zipcode
                         case ZipCodeCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 _zipCode = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     _zipCode = address.Substring(sIndex, tIndex - (sIndex));
@@ -327,14 +327,14 @@ namespace SBO.Businesslogic
                         // If state
                         case StateCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 _state = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     _state = address.Substring(sIndex, tIndex - (sIndex));
@@ -351,14 +351,14 @@ namespace SBO.Businesslogic
                         // If county
                         case CountyCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 _county = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     _county = address.Substring(sIndex, tIndex - (sIndex));
@@ -376,14 +376,14 @@ namespace SBO.Businesslogic
                         case CountryCode:
                             string countryTmp;
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 countryTmp = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     countryTmp = address.Substring(sIndex, tIndex - (sIndex));
@@ -398,7 +398,7 @@ namespace SBO.Businesslogic
                             }
                             
                             // Set the country name according to the formatstring
-                            if(format_arr[countieMcCountface].Contains("D"))
+                            if(format_arr[tokenIndex].Contains("D"))
                             {
                                 _countryLong = countryTmp;
                                 _countryShort = CountryFunctions.GetCodeFromName(countryTmp);
@@ -412,14 +412,14 @@ namespace SBO.Businesslogic
                         // Check if its a block
                         case BlockCode:
                             // if its the last statement, grab the last part of the string
-                            if (countieMcCountface == format_arr.Length - 1)
+                            if (tokenIndex == format_arr.Length - 1)
                             {
                                 _block = address.Substring(sIndex);
                             }
                             else
                             {
                                 // If the next string is equal to a newline, means that the street must be the last item on the line
-                                if (format_arr[countieMcCountface + 1] == NewlineCode)
+                                if (format_arr[tokenIndex + 1] == NewlineCode)
                                 {
                                     int tIndex = address.IndexOf("\r", sIndex);
                                     _block = address.Substring(sIndex, tIndex - (sIndex));
@@ -608,8 +608,7 @@ namespace SBO.Businesslogic
             const string sQuery = "SELECT T0.Format FROM OADF T0 JOIN " +
                 "OCRY T1 ON T1.AddrFormat = T0.Code WHERE T1.Code = '{0}'";
             
-            string format = DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsString(String.Format(sQuery, EscapeSqlValue(countryCode)));
-            return format;
+            return DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsString(String.Format(sQuery, EscapeSqlValue(countryCode)));
         }
 
         /// <summary>
@@ -625,8 +624,7 @@ namespace SBO.Businesslogic
             // Doubling quotes keeps a quote in the card code inside the literal. A null card code
             // throws here.
             string query = String.Format(sQuery, cardCode.Replace("'", "''"));
-            string format = DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsString(query);
-            return format;
+            return DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsString(query);
         }
         
         /// <summary>
@@ -644,8 +642,7 @@ namespace SBO.Businesslogic
             // The table name comes from the document type and the entry is an int, so neither is
             // quoted or escaped.
             string query = string.Format(sQuery, table, docEntry);
-            string format = DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsString(query);
-            return format;
+            return DataAccess.DataLayerHelper.GetBestPossibleDataLayerInstance().GetValueAsString(query);
         }
 
         /// <summary>

@@ -29,13 +29,13 @@ namespace SBO.Businesslogic
             {
                 var databaseFields = data[tableName];
 
-                string txtFormItemUidUpperInvariant =
+                string itemUidUpperInvariant =
                     itemUid.ToUpperInvariant();
 
-                if (databaseFields.ContainsKey(txtFormItemUidUpperInvariant))
+                if (databaseFields.ContainsKey(itemUidUpperInvariant))
                 {
                     return new DatabaseFieldInformation(tableName,
-                        databaseFields[txtFormItemUidUpperInvariant]);
+                        databaseFields[itemUidUpperInvariant]);
                 }
             }
 

@@ -209,17 +209,16 @@ namespace SBO.DI.Metadata
                     var existingUdoLinesCount = childTables.Count;
 
                     //lines in udoLines.Keys that are not yet registered on the udo
-                    var linesToDelete = System.Linq.Enumerable.ToList(
+                    var linesToAdd = System.Linq.Enumerable.ToList(
                         System.Linq.Enumerable.Select(udoLines.Keys, x => x.ToUpperInvariant())
                     );
 
-                    // Despite its name, linesToDelete ends up holding only the table names that
-                    // are new to the UDO, because every already-registered child table is removed
-                    // from it here.
+                    // linesToAdd ends up holding only the table names that are new to the UDO,
+                    // because every already-registered child table is removed from it here.
                     for (int i = 0; i < childTables.Count; i++)
                     {
                         childTables.SetCurrentLine(i);
-                        linesToDelete.Remove(childTables.TableName.ToUpperInvariant());
+                        linesToAdd.Remove(childTables.TableName.ToUpperInvariant());
                     }
 
                     // With no existing child tables, the placeholder line is filled first.
@@ -227,7 +226,7 @@ namespace SBO.DI.Metadata
                     // not overwritten.
                     bool firstLineAvailable = existingUdoLinesCount > 0;
 
-                    foreach (var tableName in linesToDelete)
+                    foreach (var tableName in linesToAdd)
                     {
                         if (firstLineAvailable)
                         {
@@ -250,7 +249,7 @@ namespace SBO.DI.Metadata
                     {
                         // The cache entry is extended only after a successful Update, so a failure
                         // leaves the cache unchanged.
-                        udoEntry.Lines.AddRange(System.Linq.Enumerable.Select(linesToDelete, tableName =>
+                        udoEntry.Lines.AddRange(System.Linq.Enumerable.Select(linesToAdd, tableName =>
                         {
                             var udoLine = new UdoLineEntry
                             {

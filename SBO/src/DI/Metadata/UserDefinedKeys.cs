@@ -112,13 +112,13 @@ namespace SBO.DI.Metadata
                     // check prevents a duplicate entry.
                     if (!System.Linq.Enumerable.Any(
                         GetAllUserDefinedKeys(),
-                        userDefinedField => (
-                            MetaDataHelper.RemoveTablePrefix(userDefinedField.TableId) == tableName.ToUpperInvariant() &&
-                            userDefinedField.KeyAlias == keyName.ToUpperInvariant()
+                        key => (
+                            MetaDataHelper.RemoveTablePrefix(key.TableName) == tableName.ToUpperInvariant() &&
+                            key.KeyAlias == keyName.ToUpperInvariant()
                         )
                     ))
                     {
-                        // TableId is stored without the prefix here, whereas entries read from the
+                        // TableName is stored without the prefix here, whereas entries read from the
                         // database may carry one. The lookup compares both without it.
                         _cachedUserDefinedKeys.Add(new KeyEntry(tableName.ToUpperInvariant(), keyName.ToUpperInvariant()));
                     }
@@ -167,9 +167,9 @@ namespace SBO.DI.Metadata
 
             return System.Linq.Enumerable.Any(
                 GetAllUserDefinedKeys(),
-                userDefinedField => (
-                    MetaDataHelper.RemoveTablePrefix(userDefinedField.TableId) == tableName.ToUpperInvariant() &&
-                    userDefinedField.KeyAlias == keyName.ToUpperInvariant()
+                key => (
+                    MetaDataHelper.RemoveTablePrefix(key.TableName) == tableName.ToUpperInvariant() &&
+                    key.KeyAlias == keyName.ToUpperInvariant()
                 )
             );
         }
@@ -270,7 +270,7 @@ namespace SBO.DI.Metadata
                 // Values are upper-cased in place so the upper-cased comparisons in ExistKey and
                 // Add match regardless of stored case.
                 key.KeyAlias = key.KeyAlias.ToUpperInvariant();
-                key.TableId = key.TableId.ToUpperInvariant();
+                key.TableName = key.TableName.ToUpperInvariant();
             }
 
             return keys;
@@ -306,16 +306,16 @@ namespace SBO.DI.Metadata
             /// Callers pass values that are already upper-cased, keeping the cache's single-case
             /// invariant.
             /// </summary>
-            public KeyEntry(string tableId, string keyAlias)
+            public KeyEntry(string tableName, string keyAlias)
             {
-                TableId = tableId;
+                TableName = tableName;
                 KeyAlias = keyAlias;
             }
 
             #endregion
 
             [B1Field("TableName")]
-            public string TableId { get; internal set; }
+            public string TableName { get; internal set; }
 
             [B1Field("KeyName")]
             public string KeyAlias { get; internal set; }
