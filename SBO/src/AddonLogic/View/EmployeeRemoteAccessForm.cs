@@ -86,11 +86,11 @@ namespace SBO.AddonLogic.View
 
 
             //Items
-            B1StaticText emailStaticText = form.StaticTexts.Add(StaticText.User, SboTranslation.User, 100);
+            B1StaticText userStaticText = form.StaticTexts.Add(StaticText.User, SboTranslation.User, 100);
             B1StaticText passwordStaticText = form.StaticTexts.Add(StaticText.Password, SboTranslation.Password, 100);
             B1StaticText roleStaticText = form.StaticTexts.Add(StaticText.Role, SboTranslation.Role, 100);
 
-            B1EditText emailEditText = form.EditTexts.Add(EditText.User, SboTranslation.User, Userdatasource.User, 200);
+            B1EditText userEditText = form.EditTexts.Add(EditText.User, SboTranslation.User, Userdatasource.User, 200);
             B1EditText passwordEditText = form.EditTexts.Add(EditText.Password, SboTranslation.Password,
                 Userdatasource.Password, 200);
             passwordEditText.IsPassword = true;
@@ -98,13 +98,13 @@ namespace SBO.AddonLogic.View
             B1ComboBox roleComboBox = form.ComboBoxes.Add(Combobox.Role, true, Userdatasource.Role, 200);
 
             //Placement
-            emailStaticText.Move(5, 5);
+            userStaticText.Move(5, 5);
 
             // Lays the six items out two per row: each label beside its input.
-            form.PlaceItems(2, true, emailStaticText, emailEditText, passwordStaticText, passwordEditText,
+            form.PlaceItems(2, true, userStaticText, userEditText, passwordStaticText, passwordEditText,
                 roleStaticText, roleComboBox);
 
-            form.SetTabOrder(emailEditText, passwordEditText, roleComboBox);
+            form.SetTabOrder(userEditText, passwordEditText, roleComboBox);
             form.AddSupportForHebrewLanguage();
 
             // Saving the layout lets the next DesignForm call take the early GetFromXml return.
@@ -247,7 +247,7 @@ namespace SBO.AddonLogic.View
                 // UpdateEmployeeData as the password.
                 if (!string.IsNullOrEmpty(employeeData.Pass))
                 {
-                    form.UserDatasources[Userdatasource.Password].ValueAsString = "DUMMY_%#¤%1";
+                    form.UserDatasources[Userdatasource.Password].ValueAsString = EmployeeRemoteAccessController.UnchangedPassword;
                 }
 
                 form.UserDatasources[Userdatasource.Role].ValueAsInteger = Convert.ToInt32(employeeData.Role);

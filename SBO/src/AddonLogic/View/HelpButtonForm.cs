@@ -172,8 +172,8 @@ namespace SBO.AddonLogic.View
             var btnFullHelp = Buttons.Add(Button.FullHelp, "Full Help", 50, 14);
 
             PictureBoxes.Add(PictureBox.Image, string.Empty, 255, 150);
-            var lblX = PictureBoxes.Add("X", string.Empty, 5, 9);
-            lblX.Visible = false;
+            var indicator = PictureBoxes.Add("X", string.Empty, 5, 9);
+            indicator.Visible = false;
 
             lblHeader.Move(5, 5);
             txtHelp.PlaceBelow(lblHeader);

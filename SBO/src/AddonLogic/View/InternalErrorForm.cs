@@ -144,12 +144,12 @@ namespace SBO.AddonLogic.View
 
                 // Fill additional information
                 string dateLoaded = string.Empty;
-                string addonUsed = string.Empty;
+                string companyUsed = string.Empty;
                 string databaseSize = Unknown;
                 string connectedToUi;
                 string connectedToDi;
                 string submitedFromLocalization = string.Empty;
-                string serverName = string.Empty;
+                string databaseServerType = string.Empty;
                 string userName = string.Empty;
 
                 try
@@ -201,18 +201,18 @@ namespace SBO.AddonLogic.View
                     {
                         try
                         {
-                            addonUsed = string.Format("{0} ({1})", Addon.CurrentCompanyName, Addon.CurrentDatabaseName);
+                            companyUsed = string.Format("{0} ({1})", Addon.CurrentCompanyName, Addon.CurrentDatabaseName);
                         }
                         catch
                         {
-                            addonUsed = Unknown;
+                            companyUsed = Unknown;
                         }
 
                         connectedToUi = Ok;
                     }
                     else
                     {
-                        addonUsed = Unknown;
+                        companyUsed = Unknown;
                         connectedToUi = NotSet;
                     }
 
@@ -223,11 +223,11 @@ namespace SBO.AddonLogic.View
                         try
                         {
                             _databaseType = Addon.CurrentDatabaseType.ToString();
-                            serverName = _databaseType;
+                            databaseServerType = _databaseType;
                         }
                         catch
                         {
-                            serverName = Unknown;
+                            databaseServerType = Unknown;
                         }
 
                         try
@@ -261,7 +261,7 @@ namespace SBO.AddonLogic.View
                     else
                     {
                         connectedToDi = NotSet;
-                        serverName = Unknown;
+                        databaseServerType = Unknown;
                     }
                 }
                 catch
@@ -275,8 +275,8 @@ namespace SBO.AddonLogic.View
                 // unknown.
                 StaticTexts[StaticText.Additional].Caption =
                     string.Format("Date: {0} | Local: {1} | UI: {2} | DI: {3} [{4}] | DB: {5} {6} | User: {7}", dateLoaded,
-                                  submitedFromLocalization, connectedToUi, connectedToDi, serverName,
-                                  databaseSize, addonUsed, userName);
+                                  submitedFromLocalization, connectedToUi, connectedToDi, databaseServerType,
+                                  databaseSize, companyUsed, userName);
             }
         }
 
