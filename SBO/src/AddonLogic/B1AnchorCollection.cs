@@ -43,9 +43,9 @@ namespace SBO.AddonLogic
             }
         }
 
-        private bool FlagSet(B1AnchorStyles keys, B1AnchorStyles flag)
+        private bool FlagSet(B1AnchorStyles styles, B1AnchorStyles flag)
         {
-            return (keys & flag) != 0;
+            return (styles & flag) != 0;
         }
 
         /// <summary>
@@ -153,16 +153,12 @@ namespace SBO.AddonLogic
                     {
                         // Stretched on both sides: width grows by the change from design size, for
                         // example 280 plus 100 gives 380.
-                        var newItemWidth = itemWidth + deltaWidth;
-
-                        item.Width = newItemWidth;
+                        item.Width = itemWidth + deltaWidth;
                     }
 
                     if (anchorBottom && anchorTop)
                     {
-                        var newItemHeight = itemHeight + deltaHeight;
-
-                        item.Height = newItemHeight;
+                        item.Height = itemHeight + deltaHeight;
                     }
                 }
             }

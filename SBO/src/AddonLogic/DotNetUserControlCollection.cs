@@ -55,18 +55,18 @@ namespace SBO.AddonLogic
                 }
             }
 
-            var dotNetU = new DotNetUserControl(userControl, placement);
+            var dotNetUserControl = new DotNetUserControl(userControl, placement);
 
             // Initiate the HostedForm
-            HosterController.MainHosterForm.InitiateDotNetUserControl(_parent, dotNetU);
+            HosterController.MainHosterForm.InitiateDotNetUserControl(_parent, dotNetUserControl);
 
             // Initiate the timer that refreshes the visible user controls every second
             if (_timer == null)
                 _timer = new System.Threading.Timer(RefreshWindowCallback, null, new TimeSpan(0), new TimeSpan(0, 0, 1));
 
             lock (Controls)
-                Controls.Add(dotNetU);
-            return dotNetU.CreatedUserControl as T;
+                Controls.Add(dotNetUserControl);
+            return dotNetUserControl.CreatedUserControl as T;
         }
 
         /// <summary>

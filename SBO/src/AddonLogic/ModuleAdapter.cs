@@ -70,7 +70,7 @@ namespace SBO.AddonLogic
 				// false stops help processing for itself and for every later form.
 				if (pVal.BubbleEvent)
 				{
-					HelpController.ProcessHelpEventModuleFormAdapter(pVal, this, moduleForm as ModuleFormAdapter,
+					HelpController.ProcessHelpEventModuleFormAdapter(pVal, this, moduleForm,
 					                                                 eventForm);
 				}
 			}

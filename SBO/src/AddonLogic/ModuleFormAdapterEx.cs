@@ -101,7 +101,7 @@ namespace SBO.AddonLogic
                 replaces = LogInstanceHelper.GetNeededReplacementsForUdo(_udoType);
             }
 
-            var path = GetPathFromXml(TypeEx);
+            var path = GetCachedXmlPath(TypeEx);
 
             // In XML mode the cache is ignored and the form is always built in code.
             if (File.Exists(path) && !AddonData.IsXmlMode)
@@ -122,14 +122,12 @@ namespace SBO.AddonLogic
             return false;
         }
 
-        private static string GetPathFromXml(string formType)
+        private static string GetCachedXmlPath(string formType)
         {
             // Cache file is per form type and language, for example form type "MYFORM" in language
             // 3 gives "MYFORM_3.xml" in the user cache folder.
-            var path = string.Format("{0}\\{1}_{2}.xml",
+            return string.Format("{0}\\{1}_{2}.xml",
                 Addon.AddonData.GetUserCachedDataFolder(), formType, Addon.LanguageIdentifier);
-
-            return path;
         }
 
         public string FormType

@@ -455,35 +455,35 @@ namespace SBO.AddonLogic
             {
                 var formType = deadformType.Key;
                 var all = SBO.UI.B1Form.GetFormsOfType(formType).Where(x => openFormUids.Contains(x.UniqueID));
-                foreach (var item in all)
+                foreach (var form in all)
                 {
                     try
                     {
                         var deadFormTitle = "[DEAD FORM INSTANCE]";
                         // The title prefix keeps a form from being marked twice when this runs
                         // again after another reload.
-                        if (item.Title.StartsWith(deadFormTitle)) continue;
-                        item.Title = deadFormTitle + " " + item.Title;
+                        if (form.Title.StartsWith(deadFormTitle)) continue;
+                        form.Title = deadFormTitle + " " + form.Title;
                         // Freezing makes the title change and border items apply as one redraw.
-                        using (item.Freeze())
+                        using (form.Freeze())
                         {
                             var addonResourceFolder = Addon.AddonData.GetAddonResourceFolder();
                             // Each border strip is 4 pixels thick and 2000 pixels long, so forms
                             // larger than 2000 pixels get a partial border.
                             int pictureBoxWidth = 4;
-                            item.PictureBoxes.Add("SBOdeadL", addonResourceFolder + "\\deadLeftRight.bmp", pictureBoxWidth, 2000);
-                            item.PictureBoxes.Add("SBOdeadT", addonResourceFolder + "\\deadTopBottom.bmp", 2000, pictureBoxWidth);
+                            form.PictureBoxes.Add("SBOdeadL", addonResourceFolder + "\\deadLeftRight.bmp", pictureBoxWidth, 2000);
+                            form.PictureBoxes.Add("SBOdeadT", addonResourceFolder + "\\deadTopBottom.bmp", 2000, pictureBoxWidth);
                             // The right strip is placed at ClientWidth - 4 so it sits on the inner
                             // edge, for example at x = 796 on a form 800 wide.
-                            item.PictureBoxes.Add("SBOdeadR", addonResourceFolder + "\\deadLeftRight.bmp", pictureBoxWidth, 2000).Move(item.ClientWidth - pictureBoxWidth, 0);
-                            item.PictureBoxes.Add("SBOdeadB", addonResourceFolder + "\\deadTopBottom.bmp", 2000, pictureBoxWidth).Move(0, item.ClientHeight - pictureBoxWidth);
+                            form.PictureBoxes.Add("SBOdeadR", addonResourceFolder + "\\deadLeftRight.bmp", pictureBoxWidth, 2000).Move(form.ClientWidth - pictureBoxWidth, 0);
+                            form.PictureBoxes.Add("SBOdeadB", addonResourceFolder + "\\deadTopBottom.bmp", 2000, pictureBoxWidth).Move(0, form.ClientHeight - pictureBoxWidth);
                             // RELOAD is offered for system forms, for excepted types, and for user
                             // forms that have a registered reload action; all other forms only get
                             // the border.
                             if (deadformType.Value || exceptFormTypes.Contains(formType))
-                                item.Buttons.Add(DeadFormReloadButtonItemUid, "RELOAD", 45);
+                                form.Buttons.Add(DeadFormReloadButtonItemUid, "RELOAD", 45);
                             else if (DeadFormActions.FirstOrDefault(x => x.FormType == formType)?.ActionOnReload != null)
-                                item.Buttons.Add(DeadFormReloadButtonItemUid, "RELOAD", 45);
+                                form.Buttons.Add(DeadFormReloadButtonItemUid, "RELOAD", 45);
                         }
                     }
                     catch
@@ -505,8 +505,7 @@ namespace SBO.AddonLogic
                 var forms = new List<string>();
                 foreach (var form in assembly.GetTypes().Where(type => typeof(IModuleFormEx).IsAssignableFrom(type) && !type.IsAbstract))
                 {
-                    var name = GetFullNameFromType(form);
-                    forms.Add(name);
+                    forms.Add(GetFullNameFromType(form));
                 }
                 return forms;
             }

@@ -14,7 +14,7 @@ namespace SBO.AddonLogic.Entities
             FormType = formType;
         }
 
-        public AddonFilterEntry(B1EventTypes eventType, string formType) : this((BoEventTypes)(int)eventType, formType)
+        public AddonFilterEntry(B1EventTypes eventType, string formType) : this((BoEventTypes)eventType, formType)
         {
         }
 
