@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The rules the data jobs rest on: blanks and conversions, parameter escaping, UDO change detection and the
+    /// The rules the data features rest on: blanks and conversions, parameter escaping, UDO change detection and the
     /// T-SQL to HANA translation.
     /// </summary>
     public class DataRuleTests : IClassFixture<DataFixture>

@@ -13,13 +13,13 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The data jobs from their public entries on the SQLite company of the fixture.
+    /// The data features from their public entries on the SQLite company of the fixture.
     /// </summary>
-    public class DataJobTests : IClassFixture<DataFixture>
+    public class DataTests : IClassFixture<DataFixture>
     {
         private readonly DataFixture _fixture;
 
-        public DataJobTests(DataFixture fixture)
+        public DataTests(DataFixture fixture)
         {
             _fixture = fixture;
             global::SBO.DI.Connection.Connect(fixture.Company);

@@ -16,7 +16,7 @@ using Addon = SBO.AddonLogic.Addon;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The error, log, help and view jobs and the known-error rules, as a user meets them on the stand-ins; the log is read back by RendaTo.
+    /// The error, log, help and view features and the known-error rules, as a user meets them on the stand-ins; the log is read back by RendaTo.
     /// </summary>
     public class ErrorTests : IClassFixture<ErrorFixture>, IDisposable
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The rules the form jobs rest on: placement arithmetic, the XML cache, mode switches and unknown items.
+    /// The rules the form features rest on: placement arithmetic, the XML cache, mode switches and unknown items.
     /// </summary>
     public class FormRuleTests : FormTestBase
     {

@@ -12,11 +12,11 @@ using Xunit;
 namespace Tests.SBO
 {
     /// <summary>
-    /// The form jobs, each through B1Form's public members on the UI stand-in.
+    /// The form features, each through B1Form's public members on the UI stand-in.
     /// </summary>
-    public class FormJobTests : FormTestBase
+    public class FormTests : FormTestBase
     {
-        public FormJobTests(FormFixture fixture) : base(fixture)
+        public FormTests(FormFixture fixture) : base(fixture)
         {
         }
 
